@@ -1,0 +1,76 @@
+using System.Xml;
+
+namespace JalvoRia.Xlsx
+{
+    /// <summary>
+    /// Formula reference to numeric cells, together with the cached numbers from those cells.
+    /// </summary>
+    internal class CT_CHART_numRef : XlsxBase
+    {
+        internal CT_f f;
+        internal CT_CHART_numCache numCache;
+
+        public CT_CHART_numRef() { }
+        /// <summary>
+        /// Must be called with the reader on the numRef element.
+        /// </summary>
+        public CT_CHART_numRef(XmlReader reader, XlsxBase parent)
+        {
+            SetParent(parent);
+            GetElementData(reader);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (!disposed)
+            {
+                if (disposing)
+                {
+                    f = null;
+                    numCache = null;
+                }
+            }
+            base.Dispose(disposing);
+        }
+        internal override bool GetElementData(XmlReader reader)
+        {
+            SetOriginalNodeName(reader);
+            if (reader.HasAttributes)
+            {
+                for (int Nn = reader.AttributeCount, i = 0; i < Nn; i++)
+                {
+                    reader.MoveToAttribute(i);
+                    string name = reader.Name;
+                    LearnAttribute(reader.Name, reader.Value);
+                }
+                // Returns to the element after the attributes.
+                reader.MoveToElement();
+            }
+            // A self-closing numRef has no formula or cache.
+            if (reader.IsEmptyElement) return true;
+            while (reader.Read())
+            {
+                if (reader.NodeType == XmlNodeType.EndElement) break;
+                if (reader.NodeType != XmlNodeType.Element) continue;
+
+                switch (reader.Name)
+                {
+                    case "c:f":
+                        // The formula is element text, so this uses the variant that reads a
+                        // value.
+                        GET_ELEMNTDATA_MACRO_CHILD_NODE_WITH_VALUE<CT_f>(ref f, reader);
+                        break;
+                    case "c:numCache":
+                        GET_ELEMNTDATA_MACRO_CHILD_NODE<CT_CHART_numCache>(ref numCache, reader);
+                        break;
+
+                    default:
+                        // Unknown children are preserved for writing back.
+                        AppendDefaultNodeList(reader);
+                        break;
+                }
+            }
+            return true;
+        }
+    }
+}
