@@ -1,5 +1,3 @@
-using JalvoRia.ExcelCreator.PdfCommon;
-using JalvoRia.ExcelCreator.PdfCommon.Standard;
 using System.ComponentModel;
 
 namespace JalvoRia.ExcelCreator

@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 using JalvoRia.ExcelCreator;
-using JalvoRia.Xlsx.Images;
 using System.Xml;
 
 namespace JalvoRia.Xlsx

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Drawing;
 using JalvoRia.Xlsx;
-using JalvoRia.Xlsx.Chart;
-using JalvoRia.Xlsx.Shape;
 
 namespace JalvoRia.ExcelCreator.Xlsx
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Printing;
-using JalvoRia.ExcelOperate;
 using JalvoRia.Xlsx;
 using System.Text;
 
