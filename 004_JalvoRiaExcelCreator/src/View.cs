@@ -3150,7 +3150,7 @@ public class View
             pdfGraphics.PatternDpi = (short)document.PdfPatternQuality;
 
             ViewGraphics viewGraphics = new ViewGraphics(g, pdfGraphics, pdfDocument, GraphicsMode.Pdf);
-            viewGraphics.ImageType = document.PdfImageType;
+            viewGraphics.ImageType = (PDF.Objects.ImageObject.ImageType)document.PdfImageType;
 
             Rectangle rcPaint = new Rectangle(
                 viewData.marginArea.X * zoom / 100,

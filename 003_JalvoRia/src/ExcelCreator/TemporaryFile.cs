@@ -91,7 +91,7 @@ namespace JalvoRia.ExcelCreator {
 			for ( int i = 0; i < 10; i++ ) {
 				
 				// 最大１０回
-				Tools.GetRandomFileName( temporaryPath, "", "tmp", out temporaryFileName );
+				Tools.GetRandomFileName( temporaryPath, "", "tmp", ref temporaryFileName );
 				if ( System.IO.File.Exists( temporaryFileName ) == false ) {
 					// Only the name is chosen. fileStream stays null, so the I/O methods return
 					// false until a file is opened elsewhere.

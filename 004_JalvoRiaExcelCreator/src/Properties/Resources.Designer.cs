@@ -48,6 +48,240 @@ namespace JalvoRia.ExcelCreator.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to この操作は実行できません。.
+        /// </summary>
+        internal static string Action {
+            get {
+                return ResourceManager.GetString("Action", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 属性を設定できません。.
+        /// </summary>
+        internal static string Attr {
+            get {
+                return ResourceManager.GetString("Attr", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 改ページの数が上限を超えています。.
+        /// </summary>
+        internal static string BreakCount {
+            get {
+                return ResourceManager.GetString("BreakCount", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ファイルをオープンできません。.
+        /// </summary>
+        internal static string CannotOpen {
+            get {
+                return ResourceManager.GetString("CannotOpen", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to クリアできません。.
+        /// </summary>
+        internal static string Clear {
+            get {
+                return ResourceManager.GetString("Clear", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 複合ファイルの処理で致命的なエラーが発生しました。.
+        /// </summary>
+        internal static string ComboFile {
+            get {
+                return ResourceManager.GetString("ComboFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to コピーできません。.
+        /// </summary>
+        internal static string Copy {
+            get {
+                return ResourceManager.GetString("Copy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ファイルを作成できません。.
+        /// </summary>
+        internal static string Create {
+            get {
+                return ResourceManager.GetString("Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to データの種類が正しくありません。.
+        /// </summary>
+        internal static string DataKind {
+            get {
+                return ResourceManager.GetString("DataKind", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 削除できません。.
+        /// </summary>
+        internal static string Delete {
+            get {
+                return ResourceManager.GetString("Delete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ドキュメントを作成できません。.
+        /// </summary>
+        internal static string Document {
+            get {
+                return ResourceManager.GetString("Document", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ブックは既にオープンされています。.
+        /// </summary>
+        internal static string DupOpen {
+            get {
+                return ResourceManager.GetString("DupOpen", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 埋め込みファイルを処理できません。.
+        /// </summary>
+        internal static string EmbedFile {
+            get {
+                return ResourceManager.GetString("EmbedFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to データの終わりです。.
+        /// </summary>
+        internal static string EndOfData {
+            get {
+                return ResourceManager.GetString("EndOfData", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 値が正しくありません。.
+        /// </summary>
+        internal static string ErrorValue {
+            get {
+                return ResourceManager.GetString("ErrorValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ファイルハンドルを取得できません。.
+        /// </summary>
+        internal static string FileHandle {
+            get {
+                return ResourceManager.GetString("FileHandle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 数式を処理できません。.
+        /// </summary>
+        internal static string Function {
+            get {
+                return ResourceManager.GetString("Function", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 挿入できません。.
+        /// </summary>
+        internal static string Insert {
+            get {
+                return ResourceManager.GetString("Insert", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 内部エラーが発生しました。.
+        /// </summary>
+        internal static string Internal {
+            get {
+                return ResourceManager.GetString("Internal", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 内部メモリが不足しています。.
+        /// </summary>
+        internal static string InternalMemory {
+            get {
+                return ResourceManager.GetString("InternalMemory", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ファイル名が正しくありません。.
+        /// </summary>
+        internal static string InvalidFileName {
+            get {
+                return ResourceManager.GetString("InvalidFileName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 長さが範囲を超えています。.
+        /// </summary>
+        internal static string Length {
+            get {
+                return ResourceManager.GetString("Length", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ライセンスが正しくありません。.
+        /// </summary>
+        internal static string License {
+            get {
+                return ResourceManager.GetString("License", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ライセンスファイルにアクセスできません。.
+        /// </summary>
+        internal static string LicenseFileAccess {
+            get {
+                return ResourceManager.GetString("LicenseFileAccess", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ライセンスファイルを読み込めません。.
+        /// </summary>
+        internal static string LicenseLoad {
+            get {
+                return ResourceManager.GetString("LicenseLoad", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ライセンスファイルが見つかりません。.
+        /// </summary>
+        internal static string LicenseNotFound {
+            get {
+                return ResourceManager.GetString("LicenseNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         /// Retrieves a byte array of the line01 resource from the resource file.
         /// </summary>
         internal static byte[] line01 {
@@ -528,6 +762,96 @@ namespace JalvoRia.ExcelCreator.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to セルの位置が正しくありません。.
+        /// </summary>
+        internal static string Locate {
+            get {
+                return ResourceManager.GetString("Locate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ファイル名が長すぎます。.
+        /// </summary>
+        internal static string MaxFileName {
+            get {
+                return ResourceManager.GetString("MaxFileName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to メモリが不足しています。.
+        /// </summary>
+        internal static string Memory {
+            get {
+                return ResourceManager.GetString("Memory", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 排他制御に失敗しました。.
+        /// </summary>
+        internal static string Mutex {
+            get {
+                return ResourceManager.GetString("Mutex", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to データがありません。.
+        /// </summary>
+        internal static string NoData {
+            get {
+                return ResourceManager.GetString("NoData", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ブックがオープンされていません。.
+        /// </summary>
+        internal static string NotOpen {
+            get {
+                return ResourceManager.GetString("NotOpen", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to シートがありません。.
+        /// </summary>
+        internal static string NotSheet {
+            get {
+                return ResourceManager.GetString("NotSheet", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 変数名が見つかりません。.
+        /// </summary>
+        internal static string NotVariable {
+            get {
+                return ResourceManager.GetString("NotVariable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to パラメータが正しくありません。.
+        /// </summary>
+        internal static string Param {
+            get {
+                return ResourceManager.GetString("Param", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 貼り付けできません。.
+        /// </summary>
+        internal static string Paste {
+            get {
+                return ResourceManager.GetString("Paste", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         /// Retrieves a byte array of the pat01 resource from the resource file.
         /// </summary>
         internal static byte[] pat01 {
@@ -724,6 +1048,105 @@ namespace JalvoRia.ExcelCreator.Properties {
             get {
                 object obj = ResourceManager.GetObject("pat20", resourceCulture);
                 return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PDF のドキュメントタイムスタンプを中止しました。.
+        /// </summary>
+        internal static string PdfDocumentTimeStampAbort {
+            get {
+                return ResourceManager.GetString("PdfDocumentTimeStampAbort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PDF の電子署名を中止しました。.
+        /// </summary>
+        internal static string PdfSignatureAbort {
+            get {
+                return ResourceManager.GetString("PdfSignatureAbort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PDF の署名タイムスタンプを中止しました。.
+        /// </summary>
+        internal static string PdfSignatureTimeStampAbort {
+            get {
+                return ResourceManager.GetString("PdfSignatureTimeStampAbort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ファイルが保護されています。.
+        /// </summary>
+        internal static string Protect {
+            get {
+                return ResourceManager.GetString("Protect", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 保存を中止しました。.
+        /// </summary>
+        internal static string SaveAbort {
+            get {
+                return ResourceManager.GetString("SaveAbort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 保存後のファイルを削除できません。.
+        /// </summary>
+        internal static string SaveDelete {
+            get {
+                return ResourceManager.GetString("SaveDelete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ストリームへ保存できません。.
+        /// </summary>
+        internal static string SaveStream {
+            get {
+                return ResourceManager.GetString("SaveStream", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to シート番号が正しくありません。.
+        /// </summary>
+        internal static string SheetNo {
+            get {
+                return ResourceManager.GetString("SheetNo", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ストリームを読み込めません。.
+        /// </summary>
+        internal static string Stream {
+            get {
+                return ResourceManager.GetString("Stream", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to テンポラリファイルを作成できません。.
+        /// </summary>
+        internal static string TempCreate {
+            get {
+                return ResourceManager.GetString("TempCreate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to テンポラリファイルをオープンできません。.
+        /// </summary>
+        internal static string TempOpen {
+            get {
+                return ResourceManager.GetString("TempOpen", resourceCulture);
             }
         }
         
@@ -964,6 +1387,33 @@ namespace JalvoRia.ExcelCreator.Properties {
             get {
                 object obj = ResourceManager.GetObject("texture24", resourceCulture);
                 return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 変数の位置が正しくありません。.
+        /// </summary>
+        internal static string VarPoint {
+            get {
+                return ResourceManager.GetString("VarPoint", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ファイルのバージョンに対応していません。.
+        /// </summary>
+        internal static string Version {
+            get {
+                return ResourceManager.GetString("Version", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 書き込みに失敗しました。.
+        /// </summary>
+        internal static string Write {
+            get {
+                return ResourceManager.GetString("Write", resourceCulture);
             }
         }
     }

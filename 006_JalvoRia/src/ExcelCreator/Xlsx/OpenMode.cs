@@ -9,6 +9,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
         Create = 1,
         Read = 2,
         ReadWrite = 3,
-        Overlay = 4
+        Overlay = 4,
+        Write = 5,
+        Reuse = 6
     }
 }

@@ -48,7 +48,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 {
                     // On the first pass newCell is null, so the string from the instance is used.
                     if (!string.IsNullOrEmpty(newCell)) cellString = newCell;
-                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, out newCell, out Struct);
+                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, ref newCell, ref Struct);
 
                     // 構造体名の場合はシーケンシャルでセットする
                     if (!string.IsNullOrEmpty(Struct))
@@ -64,7 +64,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                         int iIdxVarNameDef = -1;
                         int iCountVarNameDef = -1;
 
-                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, out iIdxVarNameDef, out iCountVarNameDef);
+                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, ref iIdxVarNameDef, ref iCountVarNameDef);
 
                         if (success)
                         {
@@ -158,10 +158,10 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				}
 
 				string cellString = this.cellString;
-                string range;
-                string Struct;
+                string range = null;
+                string Struct = null;
 				// Only the top-left cell of a range is read, and the remaining part is ignored.
-				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,out range,out Struct);
+				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,ref range,ref Struct);
 
 				CT_c Cell = xlsxBookInfo.xlsxSheetData.worksheet.sheetData.SelectCell(rect.X,rect.Y);
 				// A missing cell reads as 0 without an error.
@@ -239,7 +239,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 do
                 {
                     if (!string.IsNullOrEmpty(newCell)) cellString = newCell;
-                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, out newCell, out Struct);
+                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, ref newCell, ref Struct);
 
                     // 構造体名の場合はシーケンシャルでセットする
                     if (!string.IsNullOrEmpty(Struct))
@@ -253,7 +253,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                         int iIdxVarNameDef = -1;
                         int iCountVarNameDef = -1;
 
-                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, out iIdxVarNameDef, out iCountVarNameDef);
+                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, ref iIdxVarNameDef, ref iCountVarNameDef);
 
                         if (success)
                         {
@@ -330,9 +330,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 }
 
                 string cellString = this.cellString;
-                string range;
-                string Struct;
-                Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, out range, out Struct);
+                string range = null;
+                string Struct = null;
+                Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, ref range, ref Struct);
 
                 CT_c Cell = xlsxBookInfo.xlsxSheetData.worksheet.sheetData.SelectCell(rect.X, rect.Y);
                 if (Cell == null) return num;
@@ -396,7 +396,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 do
                 {
                     if (!string.IsNullOrEmpty(newCell)) cellString = newCell;
-                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, out newCell, out Struct);
+                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, ref newCell, ref Struct);
 
                     // 構造体名の場合はシーケンシャルでセットする
                     if (!string.IsNullOrEmpty(Struct))
@@ -410,7 +410,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                         int iIdxVarNameDef = -1;
                         int iCountVarNameDef = -1;
 
-                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, out iIdxVarNameDef, out iCountVarNameDef);
+                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, ref iIdxVarNameDef, ref iCountVarNameDef);
 
                         if (success)
                         {
@@ -486,9 +486,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 }
 
                 string cellString = this.cellString;
-                string range;
-                string Struct;
-                Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, out range, out Struct);
+                string range = null;
+                string Struct = null;
+                Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, ref range, ref Struct);
 
                 CT_c Cell = xlsxBookInfo.xlsxSheetData.worksheet.sheetData.SelectCell(rect.X, rect.Y);
                 if (Cell == null) return num;
@@ -547,7 +547,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 do
                 {
                     if (!string.IsNullOrEmpty(newCell)) cellString = newCell;
-                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, out newCell, out Struct);
+                    Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData, cellString, ref newCell, ref Struct);
 
                     // 構造体名の場合はシーケンシャルでセットする
                     if (!string.IsNullOrEmpty(Struct))
@@ -561,7 +561,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                         int iIdxVarNameDef = -1;
                         int iCountVarNameDef = -1;
 
-                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, out iIdxVarNameDef, out iCountVarNameDef);
+                        success = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(Struct, ref iIdxVarNameDef, ref iCountVarNameDef);
 
                         if (success)
                         {
@@ -642,9 +642,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				}
 
 				string cellString = this.cellString;
-                string range;
-                string Struct;
-				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,out range,out Struct);
+                string range = null;
+                string Struct = null;
+				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,ref range,ref Struct);
 
 				CT_c Cell = xlsxBookInfo.xlsxSheetData.worksheet.sheetData.SelectCell(rect.X,rect.Y);
 				if(Cell == null) return v;
@@ -776,7 +776,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			try
 			{
 				// A failed or unset position falls back to the top-left cell (0, 0).
-				GetCurrentPos(out xPos,out yPos);
+				GetCurrentPos(ref xPos,ref yPos);
 			}
 			catch
 			{
@@ -880,9 +880,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				}
 
 				string cellString = this.cellString;
-                string dummy;
-                string Struct;
-				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,out dummy,out Struct);
+                string dummy = null;
+                string Struct = null;
+				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,ref dummy,ref Struct);
 				// Only the top-left cell of a range is examined.
 				return GetDataType(rect.X,rect.Y);
 			}
@@ -911,9 +911,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				}
 
 				string cellString = this.cellString;
-				string Range;
-                string Struct;
-				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,out Range,out Struct);
+				string Range = null;
+                string Struct = null;
+				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,ref Range,ref Struct);
 
 				CT_c Cell = xlsxBookInfo.xlsxSheetData.worksheet.sheetData.SelectCell(rect.X,rect.Y);
 				if(Cell == null) return str;
@@ -971,9 +971,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
 
 				string cellString = this.cellString;
-				string Range;
-                string Struct;
-				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,out Range,out Struct);
+				string Range = null;
+                string Struct = null;
+				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,ref Range,ref Struct);
 				return GetFormat(rect.X,rect.Y);
 			}
 			set
@@ -1176,9 +1176,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				}
 
 				string cellString = this.cellString;
-                string Range;
-                string Struct;
-				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,out Range,out Struct);
+                string Range = null;
+                string Struct = null;
+				Rectangle rect = CellToPosition(xlsxBookInfo.xlsxBookData,cellString,ref Range,ref Struct);
 				if(rect.X == -1 || rect.Y == -1)
 				{
 					SetError(ErrorNo.IllegalValue);

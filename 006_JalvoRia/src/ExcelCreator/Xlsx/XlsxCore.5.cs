@@ -8,6 +8,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
     using System.Xml.Serialization;
     using TYPE = JalvoRia.Xlsx;
     using SHARED = JalvoRia.Xlsx.XlsxShared;
+    using Formatting = JalvoRia.ExcelCreator.Formatting;
 
     public partial class XlsxCore : IDisposable{
         /// <summary>

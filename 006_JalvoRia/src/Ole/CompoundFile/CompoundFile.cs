@@ -642,8 +642,8 @@ namespace JalvoRia.Ole.CompoundFile
                     directoryEntry.DirectoryEntryName = name;
                     directoryEntry.ObjectType = objectType;
                     directoryEntry.ChildId = 0xFFFFFFFF;
-                    directoryEntry.Clsid.Fill(0);
-                    directoryEntry.StateBits.Fill(0);
+                    directoryEntry.Clsid.Fill((byte)0);
+                    directoryEntry.StateBits.Fill((byte)0);
                     directoryEntry.CreationTime = objectType == ObjectType.Storage 
                         ? DateTimeOffset.Now
                         : DateTimeOffset.FromFileTime(0);

@@ -239,6 +239,11 @@ namespace JalvoRia.Ole.CompoundFile
             }
         }
 
+        internal override void Initialize()
+        {
+            // ヘッダーの各項目は CompoundFile が設定するため、ここでは何もしない
+        }
+
         internal int SectorSize
         {
             get { return 1 << sectorShift; }

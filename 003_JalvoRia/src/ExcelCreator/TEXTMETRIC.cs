@@ -1,0 +1,32 @@
+namespace JalvoRia.ExcelCreator {
+
+	using System;
+	using System.Runtime.InteropServices;
+
+	/// <summary>
+	/// フォントの文字の大きさの情報 (Win32 の TEXTMETRICW と同じ並び)
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	public struct TEXTMETRIC {
+		public int tmHeight;
+		public int tmAscent;
+		public int tmDescent;
+		public int tmInternalLeading;
+		public int tmExternalLeading;
+		public int tmAveCharWidth;
+		public int tmMaxCharWidth;
+		public int tmWeight;
+		public int tmOverhang;
+		public int tmDigitizedAspectX;
+		public int tmDigitizedAspectY;
+		public char tmFirstChar;
+		public char tmLastChar;
+		public char tmDefaultChar;
+		public char tmBreakChar;
+		public byte tmItalic;
+		public byte tmUnderlined;
+		public byte tmStruckOut;
+		public byte tmPitchAndFamily;
+		public byte tmCharSet;
+	}
+}
