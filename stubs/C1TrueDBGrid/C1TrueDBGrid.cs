@@ -17,6 +17,7 @@ namespace C1.Win.C1TrueDBGrid
       this.AllowUserToDeleteRows = false;
       this.RowHeadersVisible = false;
       this.DataBindingComplete += (s, e) => ApplyRowHeight();
+      this.CellPainting += PaintCellText;
     }
 
     /// <summary>False makes the grid read-only.</summary>
@@ -59,6 +60,20 @@ namespace C1.Win.C1TrueDBGrid
     public string PropBag { get; set; }
 
     public bool UseCompatibleTextRendering { get; set; }
+
+    /// <summary>
+    /// Mono's cells leave out a line of text that does not fit their height in full, as Japanese text
+    /// (drawn with a CJK fallback font) does in the form's 18-pixel rows; the text is drawn here instead.
+    /// </summary>
+    private void PaintCellText(object sender, DataGridViewCellPaintingEventArgs e)
+    {
+      if (e.RowIndex < 0 || e.FormattedValue == null) return;
+      e.Paint(e.ClipBounds, DataGridViewPaintParts.All & ~DataGridViewPaintParts.ContentForeground);
+      bool selected = (e.State & DataGridViewElementStates.Selected) != 0;
+      TextRenderer.DrawText(e.Graphics, e.FormattedValue.ToString(), e.CellStyle.Font, e.CellBounds,
+        selected ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+      e.Handled = true;
+    }
 
     private void ApplyRowHeight()
     {

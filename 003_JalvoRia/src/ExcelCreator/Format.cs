@@ -55,7 +55,6 @@ namespace JalvoRia.ExcelCreator {
 			internal double conditionValue;
 			internal bool isDate;
 			internal bool hasText;
-			internal bool hasGeneral;
 		}
 
 		#region 値の書式
@@ -262,11 +261,9 @@ namespace JalvoRia.ExcelCreator {
 					section.hasText = true;
 				} else if (string.Compare(text, i, "General", 0, 7, true, invariant) == 0) {
 					tokens.Add(new Token(Kind.General, "General"));
-					section.hasGeneral = true;
 					i += 6;
 				} else if (string.Compare(text, i, "G/標準", 0, 4, true, invariant) == 0) {
 					tokens.Add(new Token(Kind.General, "General"));
-					section.hasGeneral = true;
 					i += 3;
 				} else if (string.Compare(text, i, "AM/PM", 0, 5, true, invariant) == 0) {
 					tokens.Add(new Token(Kind.AmPm, text.Substring(i, 5)));

@@ -24,10 +24,12 @@ namespace JalvoRia.Xlsx
             internal int sRel, eRel;        // 1: 列が相対, 2: 行が相対
             internal bool isModify;
             internal bool isDeleted;
+            internal bool isSheetDeleted;   // シートが削除された（"#REF!" だけにする）
         }
 
         private List<Token> tokens = new List<Token>();
         private XlsxBookData xlsxBookData;
+        private int ownSheetIndex = -1;     // 計算式のあるシート（不明は -1）
 
         /// <summary>
         /// 書き換えがあったかどうか
@@ -45,6 +47,7 @@ namespace JalvoRia.Xlsx
             this.tokens.Clear();
             this.isModify = false;
             this.xlsxBookData = xlsxBookData;
+            this.ownSheetIndex = (xlsxSheetData != null) ? xlsxSheetData.GetLocalSheetId() : -1;
 
             if (string.IsNullOrEmpty(formula))
             {
@@ -353,6 +356,12 @@ namespace JalvoRia.Xlsx
                     continue;
                 }
 
+                if (token.isSheetDeleted)
+                {
+                    sb.Append("#REF!");
+                    continue;
+                }
+
                 if (token.sheetText != null)
                 {
                     string name = null;
@@ -555,6 +564,21 @@ namespace JalvoRia.Xlsx
         }
 
         /// <summary>
+        /// 削除するシート（sheetId）を指す参照を "#REF!" にする
+        /// </summary>
+        internal void DeleteSheetReference(int sheetId)
+        {
+            foreach (var token in this.tokens)
+            {
+                if (token.isArea && token.sheetText != null && token.sheetId == sheetId)
+                {
+                    token.isSheetDeleted = true;
+                    this.isModify = true;
+                }
+            }
+        }
+
+        /// <summary>
         /// 行・列の挿入、削除、移動に合わせて参照を書き換える
         /// </summary>
         /// <param name="sheetIndex">対象のシート（ブック内のインデックス）</param>
@@ -569,9 +593,10 @@ namespace JalvoRia.Xlsx
                     continue;
                 }
 
-                if (token.sheetText != null && !isChangeRefSheet)
+                // シート指定のない参照は計算式のあるシートを指す
+                if ((token.sheetText != null || this.ownSheetIndex >= 0) && !isChangeRefSheet)
                 {
-                    int index = (this.xlsxBookData != null && token.sheetId >= 0)
+                    int index = (token.sheetText == null) ? this.ownSheetIndex : (this.xlsxBookData != null && token.sheetId >= 0)
                         ? this.xlsxBookData.GetSheetIndexFromSheetId(token.sheetId) : -1;
                     if (index != sheetIndex)
                     {
@@ -624,11 +649,12 @@ namespace JalvoRia.Xlsx
                     return 2;
                 }
 
+                // 削除した範囲より後ろは削除した数だけ詰める（呼出し元の move は 0 か -del）
                 if (ns > delEnd)
                 {
                     if (sMove)
                     {
-                        ns += move;
+                        ns -= del;
                     }
                 }
                 else if (ns >= b)
@@ -640,7 +666,7 @@ namespace JalvoRia.Xlsx
                 {
                     if (eMove)
                     {
-                        ne += move;
+                        ne -= del;
                     }
                 }
                 else if (ne >= b)

@@ -448,7 +448,7 @@ namespace JalvoRia.Xlsx
 
             if (numFmts == null)
             {
-                numFmts = this.styleSheet.CreateChild<CT_numFmts>("numFmts");
+                numFmts = this.styleSheet.numFmts = this.styleSheet.CreateChild<CT_numFmts>("numFmts");
             }
 
             int newId = maxId + 1;
@@ -796,10 +796,27 @@ namespace JalvoRia.Xlsx
         }
 
         /// <summary>
-        /// 行・列の挿入削除に合わせて計算チェーンのセル位置を変える
+        /// 行・列の挿入削除に合わせて、そのシートを指す数式の参照と計算チェーンのセル位置を変える
         /// </summary>
         internal void CalcChainChangeAddress(int baseX, int baseY, int deleteXCount, int deleteYCount, int moveXCount, int moveYCount, CT_worksheet worksheet)
         {
+            foreach (XlsxSheetData sheetData in this.sheetDataList)
+            {
+                if (sheetData.worksheet == null || sheetData.worksheet.sheetData == null) continue;
+                bool own = sheetData.worksheet == worksheet;
+                foreach (CT_row row in sheetData.worksheet.sheetData.mainNodeList)
+                {
+                    foreach (CT_c c in row.mainNodeList)
+                    {
+                        if (c.f == null || c.f.nodeValue == null || (!own && c.f.nodeValue.IndexOf('!') < 0)) continue;
+                        c.f.LoadCtrlString();
+                        c.f.formulaCtrl.ChangeCtrlAddress(worksheet.ownSheetIndex, baseX, baseY, deleteXCount, deleteYCount, moveXCount, moveYCount, true, false);
+                        c.f.FlashString();
+                        if (own && XlsxBaseAttr.IsValid(c.f.reference)) c.f.reference.value = CT_countList.ChangeRangeAddress(c.f.reference.value, baseX, baseY, deleteXCount, deleteYCount, moveXCount, moveYCount);
+                    }
+                }
+            }
+
             if (this.calcChain == null)
             {
                 return;

@@ -179,13 +179,10 @@ namespace JalvoRia.Xlsx
                 foreach (var rel in ReadRelationships(rootRels.fileData))
                 {
                     string type = GetTypeName(rel.Key);
+                    // パッケージのルートからの相対パス
                     if (type == "officeDocument")
                     {
-                        workbookName = XlsxShared.RootPathConvert(rel.Value, false);
-                        if (!rel.Value.StartsWith("/") && !rel.Value.StartsWith("xl/") && rel.Value.Contains("/"))
-                        {
-                            workbookName = rel.Value.TrimStart('/');
-                        }
+                        workbookName = rel.Value.TrimStart('/');
                     }
                     else if (type == "custom-properties")
                     {
@@ -235,12 +232,23 @@ namespace JalvoRia.Xlsx
             EnsureRelationship("styles", folder + "styles.xml", "styles.xml");
             EnsureRelationship("theme", folder + "theme/theme1.xml", "theme/theme1.xml");
 
-            // スタイル
+            // スタイル（無いブックには既定のスタイルを作る）
             var stylesRel = FindRelationship("styles");
             this.stylesEntry = stylesRel != null ? stylesRel.xmlsEntry : null;
             if (this.stylesEntry == null || this.stylesEntry.xlsxXml.reader == null)
             {
-                return false;
+                if (stylesRel != null)
+                {
+                    this.workbookRelationships.Remove(stylesRel);
+                }
+                string stylesName = folder + "styles.xml";
+                string stylesXml = XlsxInitial.styles(this.isStrict ? (xlsxVersion)(-2007) : xlsxVersion.ver2007);
+                this.stylesEntry = AppendEntry(stylesName, null, stylesXml);
+                this.stylesEntry.fileData = null;
+                this.stylesEntry.fileDataSize = 0;
+                this.contentTypes.CreateOverride(XlsxShared.RootPathConvert(stylesName, true),
+                    "application/vnd.openxmlformats-officedocument.spreadsheetml.styles+xml");
+                this.workbookRelationships.Add(GetRelationshipType("styles"), "styles.xml").xmlsEntry = this.stylesEntry;
             }
             this.stylesEntry.xlsxXml.isStrict = this.isStrict;
             this.styleSheet = new CT_styleSheet(this.stylesEntry.xlsxXml.reader, null);
@@ -522,7 +530,12 @@ namespace JalvoRia.Xlsx
             // 計算チェーン
             SaveCalcChain();
 
-            // ブック
+            // ブック（名前が一つも無い definedNames は書けないので除く）
+            if (this.workbook.definedNames != null && this.workbook.definedNames.GetMainChildCount() == 0)
+            {
+                this.workbook.RemoveChildNode(this.workbook.definedNames);
+                this.workbook.definedNames = null;
+            }
             this.workbook.SetElementData(this.workbookEntry, this.workbookEntry.xlsxXml, this.workbookEntry.xlsxXml.namespaceURI);
 
             // スタイル
@@ -956,16 +969,39 @@ namespace JalvoRia.Xlsx
                     sheetData.Dispose();
                 }
 
+                int sheetId = ToInt(sheet.sheetId, -1);
+
                 // 計算チェーン
                 if (this.calcChain != null)
                 {
-                    int sheetId = ToInt(sheet.sheetId, -1);
                     this.calcChain.RemoveAll(c => c.sheetId == sheetId);
+                }
+
+                // このシートを指す名前の範囲は "#REF!" にする
+                if (this.workbook.definedNames != null)
+                {
+                    foreach (XlsxBase node in this.workbook.definedNames.mainNodeList)
+                    {
+                        var definedName = (CT_definedName)node;
+                        var formulaCtrl = new FormulaCtrl();
+                        formulaCtrl.AnalysString(definedName.nodeValue, null, this);
+                        formulaCtrl.DeleteSheetReference(sheetId);
+                        if (formulaCtrl.isModify)
+                        {
+                            formulaCtrl.FlashString(ref definedName.nodeValue);
+                            definedName.SetModify();
+                        }
+                    }
                 }
 
                 this.workbook.sheets.RemoveSheet(index);
                 this.sheetDataList.RemoveAt(index);
                 ShiftLocalSheetId(index, -1);
+            }
+
+            if (this.workbook.definedNames != null)
+            {
+                this.workbook.LoadDefinedNames();
             }
 
             int active = this.workbook.GetActiveTab();
@@ -982,6 +1018,13 @@ namespace JalvoRia.Xlsx
                 active = this.sheetDataList.Count - 1;
             }
             this.workbook.SetActiveTab(active < 0 ? 0 : active);
+
+            // アクティブなシートは選択状態にしておく
+            var activeSheet = SelectSheet(active);
+            if (activeSheet != null && !activeSheet.GetTabSelected())
+            {
+                activeSheet.SetTabSelected(true);
+            }
 
             ResetOwnSheetIndex();
 

@@ -152,7 +152,14 @@ namespace JalvoRia.Xlsx
         /// </summary>
         internal void SetElementData(XmlsEntry entry, XlsxZip zip)
         {
-            this.overrides.RemoveAll(o => zip.Search(null, o.Key.Substring(1)) == null);
+            // 削除されたパーツの指定を除く（名前は大文字小文字を区別せず、%xx を戻して比べる）
+            var names = new HashSet<string>();
+            foreach (var item in zip.xmlsEntry)
+            {
+                names.Add("/" + item.fullName.ToLowerInvariant());
+            }
+            this.overrides.RemoveAll(o => !names.Contains(System.Uri.UnescapeDataString(o.Key).ToLowerInvariant())
+                && !names.Contains(o.Key.ToLowerInvariant()));
 
             foreach (var item in zip.xmlsEntry)
             {

@@ -255,12 +255,15 @@ namespace JalvoRia.Xlsx
         private static List<ClipCell> clipCells = new List<ClipCell>();
         private static Dictionary<int, double> clipSizes = new Dictionary<int, double>();
         private static int clipCount;
+        private static int clipOffsetX, clipOffsetY;
 
         // 範囲のセルをクリップボードに取る
         private void ClipCells(int sx, int sy, int ex, int ey, int offsetX, int offsetY)
         {
             clipCells.Clear();
             clipSizes.Clear();
+            clipOffsetX = offsetX;
+            clipOffsetY = offsetY;
 
             foreach (CT_row row in worksheet.sheetData.mainNodeList)
             {
@@ -279,6 +282,12 @@ namespace JalvoRia.Xlsx
                     clip.y = row.ry - offsetY;
                     clip.value = new XlsxCellValue();
                     c.GetCellValue(ref clip.value);
+                    // 数式は結果の値だけにせず、数式のまま写す
+                    if (c.f != null && !string.IsNullOrEmpty(clip.value.s) && clip.value.valueType != XlsxCellValueType.FormulaS)
+                    {
+                        clip.value.isNonValueTag |= clip.value.valueType != XlsxCellValueType.Double;
+                        clip.value.valueType = XlsxCellValueType.FormulaV;
+                    }
                     clipCells.Add(clip);
                 }
             }
@@ -292,6 +301,14 @@ namespace JalvoRia.Xlsx
                 if (!WriteValue(clip.x + dx, clip.y + dy, clip.value))
                 {
                     return false;
+                }
+                // 数式の相対参照は貼り付けた位置に合わせて移す
+                CT_c c = worksheet.sheetData.SelectCell(clip.x + dx, clip.y + dy);
+                if (c != null && c.f != null)
+                {
+                    c.f.LoadCtrlString();
+                    c.f.formulaCtrl.ChangeCtrlAddress(worksheet.ownSheetIndex, 0, 0, 0, 0, dx - clipOffsetX, dy - clipOffsetY, false, true);
+                    c.f.FlashString();
                 }
             }
             return true;
