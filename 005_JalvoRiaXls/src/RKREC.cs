@@ -1,11 +1,11 @@
-// Placeholder until the issue that owns xls (BIFF8) books replaces it: its callers use no members
-// yet, so it declares none.
 namespace JalvoRia.Xls
 {
 	/// <summary>
-	/// One RK value of a MULRK record.
+	/// One RK value of a MULRK record: the XF index and the RK number.
 	/// </summary>
 	internal struct RKREC
 	{
+		internal ushort ixfe;
+		internal int rk;
 	}
 }

@@ -1,30 +1,35 @@
-// Placeholder until the issue that owns xls (BIFF8) books replaces it: only the members its callers
-// use are declared; fields are real fields, and each method body throws NotImplementedException.
-using System;
-
 namespace JalvoRia.Xls
 {
 	/// <summary>
-	/// Base of the BIFF / Escher record classes: the record bytes and the read position.
+	/// Base of the BIFF / Escher record classes: the buffer a record was read from and its offset
+	/// there, so Update can write fields back in place.
 	/// </summary>
 	internal class XlsBase
 	{
 		internal byte[] data;
 		internal int index;
 
+		/// <summary>
+		/// The buffer the record was read from; the record classes write their own fields instead.
+		/// </summary>
 		internal virtual byte[] GetBytes()
 		{
-			throw new NotImplementedException();
+			return data;
 		}
 
 		internal virtual bool SetBytes(byte[] bytes)
 		{
-			throw new NotImplementedException();
+			return SetBytes(bytes, 0);
 		}
 
+		/// <summary>
+		/// Keeps the source buffer and offset only; the record classes read their fields after this.
+		/// </summary>
 		internal virtual bool SetBytes(byte[] bytes, int index)
 		{
-			throw new NotImplementedException();
+			this.data = bytes;
+			this.index = index;
+			return true;
 		}
 	}
 }
