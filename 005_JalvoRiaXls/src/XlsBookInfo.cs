@@ -31,6 +31,8 @@ namespace JalvoRia.Xls
 
 		/// <summary>Selected cell area: X, Y first column and row, Right - 1, Bottom - 1 the last.</summary>
 		internal System.Drawing.Rectangle area;
+		/// <summary>Cells of the variable name Cell selected (instead of area); null otherwise.</summary>
+		internal List<System.Drawing.Point> varCells;
 
 		internal XlsSheetData Sheet => (sheetNo >= 0 && sheetNo < sheets.Count) ? sheets[sheetNo] : null;
 	}

@@ -1,5 +1,3 @@
-// Not yet written, their bodies still throw NotImplementedException: see the list at the top of
-// XlsCore.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -292,6 +290,7 @@ namespace JalvoRia.Xls
 			info.outStream = outStream;
 			info.sheetNo = 0;
 			info.area = new Rectangle(0, 0, 1, 1);
+			CollectVarNames(info);
 			return info;
 		}
 
@@ -598,8 +597,8 @@ namespace JalvoRia.Xls
 
 		/// <summary>
 		/// Moves cells: those with row (or column, when byColumn) at or past from go by delta;
-		/// those that would land before from (deleted ones) are dropped. Row records and merged
-		/// areas move with them.
+		/// with delta &lt; 0 those in [from + delta, from) are the deleted ones and are dropped. Row
+		/// records, merged areas, and the references of formulas and names move with them.
 		/// </summary>
 		void ShiftCells(bool byColumn, int from, int delta)
 		{
@@ -611,9 +610,9 @@ namespace JalvoRia.Xls
 				{
 					int x = pair.Key, y = line.Key;
 					int v = byColumn ? x : y;
+					if (delta < 0 && v >= from + delta && v < from) continue;
 					if (v >= from)
 					{
-						if (delta < 0 && v < from - delta) continue;
 						v += delta;
 						if (v > (byColumn ? MAX_COL : MAX_ROW)) continue;
 					}
@@ -634,9 +633,9 @@ namespace JalvoRia.Xls
 				foreach (var pair in sheet.rowRecords)
 				{
 					int y = pair.Key;
+					if (delta < 0 && y >= from + delta && y < from) continue;
 					if (y >= from)
 					{
-						if (delta < 0 && y < from - delta) continue;
 						y += delta;
 						if (y > MAX_ROW) continue;
 					}
@@ -649,13 +648,15 @@ namespace JalvoRia.Xls
 				// X, Y first column and row; Width, Height last column and row.
 				Rectangle rc = sheet.mergedCells[i];
 				int first = byColumn ? rc.X : rc.Y, last = byColumn ? rc.Width : rc.Height;
-				if (delta < 0 && first >= from && last < from - delta)
+				if (delta < 0 && first >= from + delta && last < from)
 				{
 					sheet.mergedCells.RemoveAt(i);
 					continue;
 				}
-				if (first >= from) first = Math.Max(from, first + delta);
-				if (last >= from) last = Math.Max(from - 1, last + delta);
+				if (first >= from) first += delta;
+				else if (delta < 0 && first >= from + delta) first = from + delta;
+				if (last >= from) last += delta;
+				else if (delta < 0 && last >= from + delta) last = from + delta - 1;
 				if (last < first)
 				{
 					sheet.mergedCells.RemoveAt(i);
@@ -663,6 +664,7 @@ namespace JalvoRia.Xls
 				}
 				sheet.mergedCells[i] = byColumn ? new Rectangle(first, rc.Y, last, rc.Height) : new Rectangle(rc.X, first, rc.Width, last);
 			}
+			ShiftFormulaReferences(byColumn, from, delta);
 		}
 
 		bool CheckRange(int start, int count, int max)
@@ -682,11 +684,6 @@ namespace JalvoRia.Xls
 			ShiftCells(false, sy + count, -count);
 		}
 
-		internal void TableRowDelete(int sy, int count)
-		{
-			throw new NotImplementedException();
-		}
-
 		/// <summary>Removes the cells of count rows from sy; the rows stay.</summary>
 		internal void RowClear(int sy, int count)
 		{
@@ -699,11 +696,6 @@ namespace JalvoRia.Xls
 		{
 			if (!CheckRange(sy, count, MAX_ROW)) return;
 			ShiftCells(false, sy, count);
-		}
-
-		internal void TableRowInsert(int sy, int count)
-		{
-			throw new NotImplementedException();
 		}
 
 		/// <summary>Row (or column) kept by RowCopy / ColumnCopy for RowPaste / ColumnPaste.</summary>
@@ -864,16 +856,6 @@ namespace JalvoRia.Xls
 			return list.ToArray();
 		}
 
-		internal int GetEndPointX(int sx, double width)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal int GetEndPointY(int sy, double height)
-		{
-			throw new NotImplementedException();
-		}
-
 		#endregion
 
 		#region page settings
@@ -1013,11 +995,6 @@ namespace JalvoRia.Xls
 			}
 		}
 
-		internal void SetPaperSize(double height, double width, string paperName, string printerName)
-		{
-			throw new NotImplementedException();
-		}
-
 		/// <summary>center: 1 horizontal, 2 vertical, 3 both, 0 none.</summary>
 		internal void SetPrintCenter(int center)
 		{
@@ -1048,115 +1025,6 @@ namespace JalvoRia.Xls
 			{
 				if (comment != 0) sheet.setupFlags |= 0x0020; else sheet.setupFlags = (ushort)(sheet.setupFlags & ~0x0020);
 			}
-		}
-
-		internal void PrintArea(int sx, int sy, int ex, int ey)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal void PrintTitle(int sy, int ey, int sx, int ex)
-		{
-			throw new NotImplementedException();
-		}
-
-		#endregion
-
-		#region not written yet
-
-		internal void SetDataSource(object dataSource)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal string[] RangeNames()
-		{
-			throw new NotImplementedException();
-		}
-
-		internal Rectangle[] NameRangePos(string cellName)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal Point NamePos(string cellName)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal void ModifyRange(string cellName, Rectangle oldArea, Rectangle newArea)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal void AppendRange(string cellName, Rectangle rc)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal void DeleteRange(string cellName, Rectangle rc)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal void DeleteName(string cellName, int index)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal Point VarNamePos(string varName, int index)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal bool VarCheck(string varName)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal CellPosition[] GetVarNames()
-		{
-			throw new NotImplementedException();
-		}
-
-		internal int GetDataValidationCount()
-		{
-			throw new NotImplementedException();
-		}
-
-		internal DataValidation GetDataValidation(int index)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal int GetConditionalFormattingCount()
-		{
-			throw new NotImplementedException();
-		}
-
-		internal ConditionalFormatting GetConditionalFormatting(int index)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal int GetHyperlinkCount()
-		{
-			throw new NotImplementedException();
-		}
-
-		internal Hyperlink GetHyperlink(int index)
-		{
-			throw new NotImplementedException();
-		}
-
-		internal int GetChartCount()
-		{
-			throw new NotImplementedException();
-		}
-
-		internal void GetChartData(int pos, ref ChartData chartData, int resolution)
-		{
-			throw new NotImplementedException();
 		}
 
 		#endregion

@@ -1,10 +1,7 @@
-// Not yet written, their bodies still throw NotImplementedException: Func2 (a formula compiler
-// for BIFF8 tokens; Value with text starting with '=' goes there too), TableRowInsert,
-// TableRowDelete, GetEndPointX, GetEndPointY (column widths and row heights in points),
-// SetPaperSize, PrintArea, PrintTitle, the defined names (RangeNames, NameRangePos, NamePos,
-// ModifyRange, AppendRange, DeleteRange, DeleteName), the variables (VarNamePos, VarCheck,
-// GetVarNames), SetDataSource, and the data validation, conditional format, hyperlink and chart
-// getters.
+// The xls engine is split over XlsCore.cs (cells and values), XlsCore.2.cs (books, sheets, rows
+// and columns, page settings) and XlsCore.3.cs (formulas, names and print areas, variables, table
+// rows, paper size, data source, and the validation, conditional format, hyperlink and chart
+// getters). Formulas are compiled to BIFF8 tokens by XlsFormula.2.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -156,6 +153,7 @@ namespace JalvoRia.Xls
 				}
 				book.sheetNo = value;
 				book.area = new Rectangle(0, 0, 1, 1);
+				book.varCells = null;
 			}
 		}
 
@@ -295,6 +293,11 @@ namespace JalvoRia.Xls
 		internal XlsCore Cell(string cell, int cx, int cy)
 		{
 			if (!IsValid()) return this;
+			if (IsKeyword(cell))
+			{
+				SelectVariable(cell, cx, cy);
+				return this;
+			}
 			Rectangle rc;
 			if (!ParseArea(cell, out rc))
 			{
@@ -326,6 +329,7 @@ namespace JalvoRia.Xls
 				return;
 			}
 			book.area = new Rectangle(sx, sy, ex - sx + 1, ey - sy + 1);
+			book.varCells = null;
 		}
 
 		/// <summary>
@@ -368,9 +372,14 @@ namespace JalvoRia.Xls
 			return x <= MAX_COL && y <= MAX_ROW;
 		}
 
-		/// <summary>Every cell of the selected area, row by row.</summary>
+		/// <summary>Every cell of the selected area, row by row; or the cells of the variable selected.</summary>
 		IEnumerable<Point> AreaCells()
 		{
+			if (book.varCells != null)
+			{
+				foreach (Point p in book.varCells) yield return p;
+				yield break;
+			}
 			Rectangle rc = book.area;
 			for (int y = rc.Y; y < rc.Bottom; y++)
 				for (int x = rc.X; x < rc.Right; x++)
@@ -486,10 +495,6 @@ namespace JalvoRia.Xls
 								Str = str;
 							break;
 					}
-				}
-				catch (NotImplementedException)
-				{
-					throw;
 				}
 				catch
 				{
@@ -610,11 +615,6 @@ namespace JalvoRia.Xls
 				}
 				return text;
 			}
-		}
-
-		internal void Func2(string function, object answer)
-		{
-			throw new NotImplementedException();
 		}
 
 		/// <summary>

@@ -24,6 +24,7 @@ namespace JalvoRia.Xls
 		internal const ushort PRINTGRIDLINES = 0x002B, PRINTHEADERS = 0x002A, PROTECT = 0x0012;
 		internal const ushort COLINFO = 0x007D, DEFCOLWIDTH = 0x0055, DEFAULTROWHEIGHT = 0x0225, WSBOOL = 0x0081;
 		internal const ushort MERGEDCELLS = 0x00E5, HEADERFOOTER = 0x089C;
+		internal const ushort CFHEADER = 0x01B0, CF = 0x01B1, HLINK = 0x01B8, HLINKTOOLTIP = 0x0800, DVAL = 0x01B2, DV = 0x01BE, PLS = 0x004D;
 
 		/// <summary>Most data bytes one record may hold; longer data goes on in CONTINUE records.</summary>
 		internal const int MAX_RECORD_DATA = 8224;
@@ -245,6 +246,8 @@ namespace JalvoRia.Xls
 				WriteUInt16(stm, 1);
 				Append(list, SETUP, stm.ToArray());
 			}
+			if (sheet.printerSettings != null)
+				Append(list, PLS, sheet.printerSettings);
 			if (sheet.isProtected)
 				Append(list, PROTECT, BitConverter.GetBytes((ushort)1));
 			foreach (XlsRecord rec in sheet.layoutRecords)
@@ -324,6 +327,8 @@ namespace JalvoRia.Xls
 				}
 				Append(list, MERGEDCELLS, data);
 			}
+			foreach (XlsRecord rec in sheet.featureRecords)
+				Append(list, rec.id, rec.data);
 			if (sheet.headerEven.Length > 0 || sheet.footerEven.Length > 0 || sheet.headerFirst.Length > 0 || sheet.footerFirst.Length > 0 || !sheet.alignWithMargins)
 			{
 				Append(list, HEADERFOOTER, MakeHeaderFooterExt(sheet));
@@ -739,6 +744,7 @@ namespace JalvoRia.Xls
 		static void ReadSheet(byte[] wb, int pos, XlsSheetData sheet, List<string> sst)
 		{
 			int depth = 0;
+			bool inChart = false;
 			XlsCellData lastFormula = null;
 			while (pos + 4 <= wb.Length)
 			{
@@ -747,10 +753,14 @@ namespace JalvoRia.Xls
 				byte[] data = Slice(wb, pos + 4, len);
 				pos += 4 + len;
 
-				// Charts and other substreams inside the sheet are skipped.
+				// Charts inside the sheet are kept apart for GetChartData; other substreams are
+				// skipped.
 				if (id == BOF)
 				{
 					depth++;
+					inChart = depth == 2 && len >= 4 && XlsBitConverter.ToUInt16(data, 2) == 0x0020;
+					if (inChart)
+						sheet.charts.Add(new List<XlsRecord>());
 					continue;
 				}
 				if (id == EOF)
@@ -760,7 +770,11 @@ namespace JalvoRia.Xls
 					continue;
 				}
 				if (depth != 1)
+				{
+					if (depth == 2 && inChart)
+						sheet.charts[sheet.charts.Count - 1].Add(new XlsRecord(id, data));
 					continue;
+				}
 
 				if (id != STRING && id != SHRFMLA && id != ARRAY && id != TABLE)
 					lastFormula = null;
@@ -853,6 +867,17 @@ namespace JalvoRia.Xls
 					case DEFAULTROWHEIGHT:
 					case WSBOOL:
 						sheet.layoutRecords.Add(new XlsRecord(id, data));
+						break;
+					case CFHEADER:
+					case CF:
+					case HLINK:
+					case HLINKTOOLTIP:
+					case DVAL:
+					case DV:
+						sheet.featureRecords.Add(new XlsRecord(id, data));
+						break;
+					case PLS:
+						sheet.printerSettings = data;
 						break;
 					case MERGEDCELLS:
 						{
@@ -1015,7 +1040,7 @@ namespace JalvoRia.Xls
 		/// Reads a string at p: length (two bytes when cch16, else one), option byte, characters;
 		/// rich text runs and phonetic data after the characters are stepped over.
 		/// </summary>
-		static string ReadString(byte[] data, ref int p, bool cch16)
+		internal static string ReadString(byte[] data, ref int p, bool cch16)
 		{
 			int cch;
 			if (cch16)

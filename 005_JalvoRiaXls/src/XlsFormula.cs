@@ -9,7 +9,7 @@ namespace JalvoRia.Xls
 	/// Turns the parsed tokens (rgce) of a BIFF8 formula back into its text, e.g. "SUM(A1:B2)*2".
 	/// Returns null for tokens or functions it does not know.
 	/// </summary>
-	internal static class XlsFormula
+	internal static partial class XlsFormula
 	{
 		/// <summary>Names of the built-in functions by their index (iftab); the common ones.</summary>
 		static readonly Dictionary<int, string> functions = new Dictionary<int, string>

@@ -40,6 +40,14 @@ namespace JalvoRia.Xls
 		internal SortedDictionary<int, byte[]> rowRecords = new SortedDictionary<int, byte[]>();
 		/// <summary>Merged areas (X, Y first column and row; Width, Height last column and row).</summary>
 		internal List<System.Drawing.Rectangle> mergedCells = new List<System.Drawing.Rectangle>();
+		/// <summary>CFHEADER / CF, HLINK / HLINKTOOLTIP, DVAL / DV as read, written back after MERGEDCELLS.</summary>
+		internal List<XlsRecord> featureRecords = new List<XlsRecord>();
+		/// <summary>Records of each chart embedded in the sheet (its BOF..EOF substream); read only.</summary>
+		internal List<List<XlsRecord>> charts = new List<List<XlsRecord>>();
+		/// <summary>PLS (printer settings) of SetPaperSize or of the book read.</summary>
+		internal byte[] printerSettings;
+		/// <summary>Variable names ("**name" cells) of a book opened or read: name upper-cased, cell.</summary>
+		internal List<KeyValuePair<string, System.Drawing.Point>> varNames = new List<KeyValuePair<string, System.Drawing.Point>>();
 
 		internal XlsSheetData(string name)
 		{
