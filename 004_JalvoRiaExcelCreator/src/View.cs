@@ -1478,6 +1478,9 @@ public class View
         draw.PageZoom = 96.0 * viewData.scale / 100.0;
         draw.Zoom = zoom * viewData.scale / 100;
         Rectangle rcPaint = new Rectangle(0, 0, 32767, 32767);
+        Metafile resultMetafile;
+        MetafileHeader header;
+        try {
         DrawBaseColor(viewData, rcPaint);
         DrawPatternLine(viewData, rcPaint);
         DrawText(viewData, rcPaint, true);
@@ -1485,8 +1488,17 @@ public class View
         graphics.Dispose();
         recordMetafile.Dispose();
         stream.Seek(0, SeekOrigin.Begin);
-        Metafile resultMetafile = new Metafile(stream);
-        MetafileHeader header = resultMetafile.GetMetafileHeader();
+        resultMetafile = new Metafile(stream);
+        header = resultMetafile.GetMetafileHeader();
+        } catch {
+            // Where a metafile cannot be recorded (GDI+ without EMF recording), the caller falls
+            // back to CalculatePageCenter, which keeps draw's graphics: it must be the page's own
+            // again, not the recording one.
+            draw.ViewGraphics = oldGraphics;
+            draw.NoDraw = false;
+            draw.MetaOut = false;
+            throw;
+        }
         // Bit 1 of center centers the content horizontally between the margins; bit 2 centers it
         // vertically. Example: 1000 px printable, content from x=100 to 700 with margin 100 gives
         // offset (1000 - 600) / 2 - 0 = 200.

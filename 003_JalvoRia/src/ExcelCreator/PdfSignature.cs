@@ -64,9 +64,10 @@ namespace JalvoRia.ExcelCreator {
 
 		/// <summary>
 		/// Copies every setting. The certificate objects are shared with the source, not cloned.
+		/// No signature (PdfCreator's default) stays null.
 		/// </summary>
 		public static PdfSignature Copy(PdfSignature source) {
-			return (PdfSignature)source.MemberwiseClone();
+			return source == null ? null : (PdfSignature)source.MemberwiseClone();
 		}
 
 		/// <summary>

@@ -1,25 +1,58 @@
-// Placeholder until the issue that owns PDF output replaces it: only the members its callers use
-// are declared, and each body throws NotImplementedException.
 using System;
 
 namespace JalvoRia.PDF
 {
     /// <summary>
-    /// Data to sign and the signed result of an external signing operation.
+    /// Data to sign and the signed result of an external signing operation. For a signature,
+    /// Data is the file without its signature value and the result is a detached PKCS#7 (CMS)
+    /// signature; for a time stamp, Data is the signature value and the result the time-stamp
+    /// token. Capacity is the room reserved for the signature, RetryCount counts earlier calls.
     /// </summary>
     public class PdfSignatureExternalOperationEventArgs : EventArgs
     {
-        internal byte[] Data => throw new NotImplementedException();
+        private readonly byte[] data;
+        private readonly int capacity;
+        private readonly bool isTimeStamp;
+        private readonly int retryCount;
 
-        internal int Capacity => throw new NotImplementedException();
+        internal PdfSignatureExternalOperationEventArgs(byte[] data, int capacity, bool isTimeStamp, int retryCount)
+        {
+            this.data = data;
+            this.capacity = capacity;
+            this.isTimeStamp = isTimeStamp;
+            this.retryCount = retryCount;
+        }
 
-        internal bool IsTimeStamp => throw new NotImplementedException();
+        internal byte[] Data
+        {
+            get { return data; }
+        }
 
-        internal int RetryCount => throw new NotImplementedException();
+        internal int Capacity
+        {
+            get { return capacity; }
+        }
+
+        internal bool IsTimeStamp
+        {
+            get { return isTimeStamp; }
+        }
+
+        internal int RetryCount
+        {
+            get { return retryCount; }
+        }
+
+        /// <summary> The signed data given by the handler; null when it gave none. </summary>
+        internal byte[] SignedData { get; private set; }
+
+        /// <summary> The handler asks to be called again when its data did not fit. </summary>
+        internal bool NeedForRetry { get; private set; }
 
         internal void SetSignedData(byte[] value, bool needForRetry)
         {
-            throw new NotImplementedException();
+            SignedData = value;
+            NeedForRetry = needForRetry;
         }
     }
 }

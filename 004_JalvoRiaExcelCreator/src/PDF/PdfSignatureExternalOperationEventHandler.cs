@@ -1,5 +1,3 @@
-// Placeholder until the issue that owns PDF output replaces it: only the members its callers use
-// are declared, and each body throws NotImplementedException.
 namespace JalvoRia.PDF
 {
     /// <summary>

@@ -1,19 +1,21 @@
-// Placeholder until the issue that owns PDF output replaces it: only the members its callers use
-// are declared, and each body throws NotImplementedException.
-using System;
-
 namespace JalvoRia.PDF.Drawing
 {
     /// <summary>
-    /// Transformation matrix of PDF graphics.
+    /// Transformation matrix of PDF graphics: a copy of a JalvoRia.Drawing matrix, so that later
+    /// changes to the given matrix do not reach the graphics.
     /// </summary>
     public class Matrix
     {
+        private readonly JalvoRia.Drawing.Drawing2D.Matrix matrix;
+
         internal Matrix(JalvoRia.Drawing.Drawing2D.Matrix matrix)
         {
-            throw new NotImplementedException();
+            this.matrix = matrix.Clone();
         }
 
-        internal JalvoRia.Drawing.Drawing2D.Matrix TransformMatrix => throw new NotImplementedException();
+        internal JalvoRia.Drawing.Drawing2D.Matrix TransformMatrix
+        {
+            get { return matrix.Clone(); }
+        }
     }
 }

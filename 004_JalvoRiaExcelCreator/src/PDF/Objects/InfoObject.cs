@@ -1,37 +1,61 @@
-// Placeholder until the issue that owns PDF output replaces it: only the members its callers use
-// are declared, and each body throws NotImplementedException.
 using System;
 
 namespace JalvoRia.PDF.Objects
 {
     /// <summary>
-    /// Document information dictionary (Title, Author, Subject, Creator, Producer).
+    /// Document information dictionary (Title, Author, Subject, Creator, Producer, with the
+    /// creation date).
     /// </summary>
     internal class InfoObject
     {
+        private string title;
+        private string author;
+        private string subject;
+        private string creator;
+        private string producer;
+
         internal string Title
         {
-            set => throw new NotImplementedException();
+            set { title = value; }
         }
 
         internal string Author
         {
-            set => throw new NotImplementedException();
+            set { author = value; }
         }
 
         internal string Subject
         {
-            set => throw new NotImplementedException();
+            set { subject = value; }
         }
 
         internal string Creator
         {
-            set => throw new NotImplementedException();
+            set { creator = value; }
         }
 
         internal string Producer
         {
-            set => throw new NotImplementedException();
+            set { producer = value; }
+        }
+
+        /// <summary>
+        /// The dictionary; entries left null or empty are not written.
+        /// </summary>
+        internal string Dictionary(Writer writer, int number)
+        {
+            string entries = "<<";
+            string[] keys = { "Title", "Author", "Subject", "Creator", "Producer" };
+            string[] values = { title, author, subject, creator, producer };
+            for (int i = 0; i < keys.Length; i++)
+            {
+                if (!string.IsNullOrEmpty(values[i]))
+                {
+                    entries += " /" + keys[i] + " " + writer.Text(values[i], number);
+                }
+            }
+            string date = writer.Text(Writer.Date(DateTime.Now), number);
+            return entries + " /CreationDate " + date + " /ModDate " + date + " >>";
         }
     }
 }
