@@ -255,7 +255,7 @@ namespace JalvoRia.ExcelCreator
 
         /// <summary>
         /// Reads the workbook's sheets into ViewData; returns the number of sheets (0 when the
-        /// book cannot be read). Only xlsx books are read here.
+        /// book cannot be read). Xlsx books are read through XlsxCore, xls books through XlsCore.
         /// </summary>
         internal int SetViewData(string fileName)
         {
@@ -264,11 +264,11 @@ namespace JalvoRia.ExcelCreator
                 data.Dispose();
             }
             viewData.Clear();
-            if (ExcelFileType != ExcelFileType.Xlsx || string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
+            if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
             {
                 return 0;
             }
-            using (XlsxCore core = new XlsxCore(xlsxCoreKey))
+            using (IBookReader core = ExcelFileType == ExcelFileType.Xls ? (IBookReader)new JalvoRia.Xls.XlsCore() : new XlsxCore(xlsxCoreKey))
             {
                 core.DrawTextLinkMode = DrawTextLinkMode;
                 if (core.ReadBook(fileName) != 0)
@@ -288,7 +288,7 @@ namespace JalvoRia.ExcelCreator
             return viewData.Count;
         }
 
-        private ViewData ReadSheet(XlsxCore core, int sheet)
+        private ViewData ReadSheet(IBookReader core, int sheet)
         {
             ViewData vd = new ViewData();
             vd.sheetNo = sheet;
@@ -691,7 +691,7 @@ namespace JalvoRia.ExcelCreator
         /// Reads the sheet's shapes (those printed with the sheet) into shapeInfo, with the text
         /// of text boxes written to the data stream.
         /// </summary>
-        private void ReadShapes(XlsxCore core, ViewData vd, ref int maxX, ref int maxY)
+        private void ReadShapes(IBookReader core, ViewData vd, ref int maxX, ref int maxY)
         {
             int count = 0, pos = 0;
             core.GetShapeCount(ref count, ref pos);

@@ -846,14 +846,14 @@ namespace JalvoRia.Xls
 			return IsValid() ? book.Sheet.mergedCells.Count : 0;
 		}
 
-		/// <summary>Merged areas as X, Y of the first cell and Width, Height of the area.</summary>
+		/// <summary>
+		/// Merged areas as XlsxCore gives them: X, Y the first cell and Width, Height the last
+		/// column and row.
+		/// </summary>
 		internal Rectangle[] GetMergeCellScope()
 		{
 			if (!IsValid()) return null;
-			List<Rectangle> list = new List<Rectangle>();
-			foreach (Rectangle rc in book.Sheet.mergedCells)
-				list.Add(new Rectangle(rc.X, rc.Y, rc.Width - rc.X + 1, rc.Height - rc.Y + 1));
-			return list.ToArray();
+			return book.Sheet.mergedCells.ToArray();
 		}
 
 		#endregion

@@ -137,5 +137,29 @@ namespace WelsaLio.Tests
             }
             finally { File.Delete(path); }
         }
+
+        /// <summary>AddCanvasImage on a new book, whose sheet has no default column width, finds the picture's end cell from the book's default sizes and returns.</summary>
+        [Fact]
+        public async System.Threading.Tasks.Task CanvasImageOnNewBookReturns()
+        {
+            string path = TempXlsx();
+            var png = new MemoryStream();
+            using (var bitmap = new System.Drawing.Bitmap(20, 10))
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            png.Position = 0;
+            try
+            {
+                using (var creator = new Creator())
+                using (var image = new JalvoRia.Drawing.Bitmap(png))
+                {
+                    creator.CreateBook(path, 1, xlsxVersion.ver2016);
+                    creator.Pos(1, 2).Str = "TD";
+                    var add = System.Threading.Tasks.Task.Run(() => creator.AddCanvasImage(image, 0, 0, 100, 40));
+                    Assert.True(add == await System.Threading.Tasks.Task.WhenAny(add, System.Threading.Tasks.Task.Delay(5000)), "AddCanvasImage did not return");
+                    creator.CloseBook(true);
+                }
+            }
+            finally { File.Delete(path); }
+        }
     }
 }

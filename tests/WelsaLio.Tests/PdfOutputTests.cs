@@ -179,41 +179,61 @@ namespace WelsaLio.Tests
             }
         }
 
-        /// <summary>Image type and quality (PdfCreator, which CloseBook drives): pictures are stored with the PNG predictor or as plain samples, and the page is laid out at the quality's resolution.</summary>
+        /// <summary>Image type and quality: a picture added with AddCanvasImage at the current cell is stored with the PNG predictor or as plain samples, and the page is laid out at the quality's resolution.</summary>
         [Theory]
         [InlineData(ImageType.PNG, 960, true)]
         [InlineData(ImageType.Bmp, 480, false)]
         public void ImageTypeAndQualityShapeTheOutput(ImageType type, int quality, bool predictor)
         {
-            string xlsx = TempPath(".xlsx");
+            var png = new MemoryStream();
+            using (var bitmap = new System.Drawing.Bitmap(20, 10))
+            {
+                bitmap.SetPixel(3, 3, System.Drawing.Color.Red);
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            png.Position = 0;
+            byte[] pdf = Pdf(c =>
+            {
+                c.Pdf.ImageType = type;
+                c.Pdf.Quality = quality;
+                c.Pos(0, 2);
+                using (var image = new JalvoRia.Drawing.Bitmap(png))
+                    c.AddCanvasImage(image, 0, 0, 40, 20);
+            }, out bool saved, out _);
+            string text = Text(pdf);
+            Assert.True(saved);
+            Assert.Contains("/Subtype /Image /Width 20 /Height 10", text);
+            Assert.Equal(predictor, text.Contains("/Predictor 15"));
+            Assert.StartsWith("q " + (72.0 / quality).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0 0 -", Contents(pdf)[0]);
+        }
+
+        /// <summary>An xls book closed with a PDF name is read back through the xls engine: one page per sheet showing the cells' text.</summary>
+        [Fact]
+        public void XlsBookClosedWithPdfNameShowsTheCells()
+        {
+            string xls = TempPath(".xls"), pdf = TempPath(".pdf");
             try
             {
                 using (var creator = new Creator())
                 {
-                    creator.CreateBook(xlsx, 1, xlsxVersion.ver2016);
-                    creator.Pos(0, 0).Str = "TD";
-                    creator.CloseBook(true);
+                    creator.CreateBook(xls, 1, xlsVersion.ver2003);
+                    creator.Pos(0, 0).Str = "発注番号";
+                    creator.Pos(0, 1).Str = "TD2405001";
+                    creator.Pos(1, 1).Long = 1200;
+                    creator.CloseBook(true, pdf, true);
+                    Assert.True(creator.IsPdfSaved);
                 }
-                var png = new MemoryStream();
-                using (var bitmap = new System.Drawing.Bitmap(20, 10))
-                {
-                    bitmap.SetPixel(3, 3, System.Drawing.Color.Red);
-                    bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
-                }
-                var image = new CanvasImage { imageBinary = png.ToArray(), imageType = typeof(JalvoRia.Drawing.Bitmap), y = 2, ex = 2, ey = 4, width = 40, height = 20 };
-                var output = new MemoryStream();
-                using (var pdfCreator = new PdfCreator(xlsx, StreamMode.Memory) { PdfImageType = type, PdfQuality = quality })
-                {
-                    pdfCreator.CanvasImages = new List<CanvasImage> { image };
-                    Assert.Equal(ErrorNo.NO_ERROR, pdfCreator.SaveAs(output));
-                }
-                byte[] pdf = output.ToArray();
-                string text = Text(pdf);
-                Assert.Contains("/Subtype /Image /Width 20 /Height 10", text);
-                Assert.Equal(predictor, text.Contains("/Predictor 15"));
-                Assert.StartsWith("q " + (72.0 / quality).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0 0 -", Contents(pdf)[0]);
+                byte[] bytes = File.ReadAllBytes(pdf);
+                Assert.Contains("/Count 2", Text(bytes));
+                string[] pages = Contents(bytes);
+                foreach (string cell in new[] { "発注番号", "TD2405001", "1200" })
+                    Assert.Contains(Hex(cell), pages[0]);
             }
-            finally { File.Delete(xlsx); }
+            finally
+            {
+                File.Delete(pdf);
+                File.Delete(xls);
+            }
         }
 
         /// <summary>With a certificate the file is signed (adbe.pkcs7.detached): the byte range is the whole file but the signature, and the CMS signature verifies over it.</summary>

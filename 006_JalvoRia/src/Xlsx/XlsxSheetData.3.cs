@@ -88,7 +88,7 @@ namespace JalvoRia.Xlsx
         //------------------------------------------
 
         /// <summary>
-        /// 行の高さ (ポイント)。sy が -1 なら既定の高さ。高さを持たない行は -1 を返して false
+        /// 行の高さ (ポイント)。sy が -1 なら既定の高さ (シートに無ければフォントから)。高さを持たない行は -1 を返して false
         /// </summary>
         internal bool GetRowHeight(int sy, ref double rowHeight)
         {
@@ -117,8 +117,12 @@ namespace JalvoRia.Xlsx
             {
                 return true;
             }
-            rowHeight = -1;
-            return false;
+            // シートに既定の高さが無ければ、既定のフォントから新しいシートと同じ高さを出す
+            string fontName = null;
+            double fontPoint = 0;
+            xlsxBookData.GetDefaultFont(ref fontName, ref fontPoint);
+            rowHeight = XlsxInitial.DefaultRowHeight(fontName, fontPoint);
+            return true;
         }
 
         /// <summary>
@@ -188,13 +192,18 @@ namespace JalvoRia.Xlsx
         }
 
         /// <summary>
-        /// 列の幅 (文字数)。x が -1 なら既定の幅。非表示の列は 0。幅を持たなければ false
+        /// 列の幅 (文字数)。x が -1 なら既定の幅 (無ければ -1)。非表示の列は 0。幅を持たなければ false
         /// </summary>
         internal bool GetColWidth(int x, ref double colWidth)
         {
             if (x == -1)
             {
-                return worksheet.sheetFormatPr != null && ToDouble(worksheet.sheetFormatPr.defaultColWidth, ref colWidth);
+                if (worksheet.sheetFormatPr != null && ToDouble(worksheet.sheetFormatPr.defaultColWidth, ref colWidth))
+                {
+                    return true;
+                }
+                colWidth = -1;   // 呼び出し側がブックの既定の幅を使う
+                return false;
             }
 
             CT_col col = SelectColumn(x);
