@@ -179,6 +179,17 @@ namespace WelsaLio.Tests
             }
         }
 
+        /// <summary>Japanese in a cell set to Arial, which lacks it, is drawn with the Japanese fallback face through a font named after that face (under Arial's name a reader looks for Arial's glyphs and draws nothing).</summary>
+        [Fact]
+        public void JapaneseInALatinFontIsDrawnWithTheFallbackFace()
+        {
+            byte[] pdf = Pdf(c => { c.Pos(0, 2).Str = "ABC日本語123"; c.CoreComponent.XlsxCore.FontName = "Arial"; }, out _, out _);
+            string text = Text(pdf);
+            string resource = Regex.Match(Contents(pdf)[0], @"/(F\d+) [^\n]*\[<" + Hex("日本語") + ">").Groups[1].Value;
+            string number = Regex.Match(text, "/" + resource + @" (\d+) 0 R").Groups[1].Value;
+            Assert.Contains("\n" + number + " 0 obj\n<< /Type /Font /Subtype /Type0 /BaseFont /" + JalvoRia.PDF.Font.FontFile.JapaneseFallback.PostScriptName + " ", text);
+        }
+
         /// <summary>Image type and quality: a picture added with AddCanvasImage at the current cell is stored with the PNG predictor or as plain samples, and the page is laid out at the quality's resolution.</summary>
         [Theory]
         [InlineData(ImageType.PNG, 960, true)]

@@ -577,7 +577,9 @@ namespace JalvoRia.PDF.Drawing
                 {
                     continue;
                 }
-                FontObject resource = document.Resources.GetFont(font.Name, face, embed || eudc != null, code, font.Bold, font.Italic);
+                // A character drawn with the fallback face goes to a font named after that face:
+                // under the cell font's name a reader would look for the cell font's glyphs.
+                FontObject resource = document.Resources.GetFont(face == primary ? font.Name : null, face, embed || eudc != null, code, font.Bold, font.Italic);
                 if (run == null || run.Font != resource)
                 {
                     run = new Run { Font = resource, Face = face };
