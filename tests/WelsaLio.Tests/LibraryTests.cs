@@ -19,6 +19,31 @@ namespace WelsaLio.Tests
 
         static string TempXlsx() => Path.Combine(Path.GetTempPath(), "hI-lib-" + Guid.NewGuid().ToString("N") + ".xlsx");
 
+        const string R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+
+        static string Rels(string type, string target) =>
+            "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + R + "/" + type + "\" Target=\"" + target + "\"/></Relationships>";
+
+        /// <summary>A one-sheet template (XlsxModelTests.MakeBook) with more parts; text parts are UTF-8.</summary>
+        static string Template(string sheetXml, params (string name, object data)[] parts)
+        {
+            string path = TempXlsx();
+            using (var ms = new MemoryStream())
+            {
+                byte[] book = XlsxModelTests.MakeBook(sheetXml);
+                ms.Write(book, 0, book.Length);
+                using (var z = new ZipArchive(ms, ZipArchiveMode.Update, true))
+                    foreach (var (name, data) in parts)
+                        using (var s = z.CreateEntry(name).Open())
+                        {
+                            byte[] bytes = data as byte[] ?? Encoding.UTF8.GetBytes((string)data);
+                            s.Write(bytes, 0, bytes.Length);
+                        }
+                File.WriteAllBytes(path, ms.ToArray());
+            }
+            return path;
+        }
+
         static XElement Part(string xlsx, string name)
         {
             using (var z = ZipFile.OpenRead(xlsx))
@@ -160,6 +185,94 @@ namespace WelsaLio.Tests
                 }
             }
             finally { File.Delete(path); }
+        }
+
+        /// <summary>GetChartData on a template's chart: title, series and anchor, and the size in pixels from the columns'
+        /// widths times the default font's digit width, which the library measures through GDI (here the stand-in, stubs/Win32).</summary>
+        [Fact]
+        public void ChartDataOfTemplateChartGivesSeriesAndPosition()
+        {
+            const string C = "http://schemas.openxmlformats.org/drawingml/2006/chart", A = "http://schemas.openxmlformats.org/drawingml/2006/main";
+            string sheet = "<worksheet xmlns=\"" + S.NamespaceName + "\" xmlns:r=\"" + R + "\"><cols><col min=\"1\" max=\"6\" width=\"10\" customWidth=\"1\"/></cols><sheetData/><drawing r:id=\"rId1\"/></worksheet>";
+            string drawing = "<xdr:wsDr xmlns:xdr=\"http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing\" xmlns:a=\"" + A + "\" xmlns:r=\"" + R + "\"><xdr:twoCellAnchor>" +
+                "<xdr:from><xdr:col>1</xdr:col><xdr:colOff>95250</xdr:colOff><xdr:row>2</xdr:row><xdr:rowOff>0</xdr:rowOff></xdr:from><xdr:to><xdr:col>5</xdr:col><xdr:colOff>0</xdr:colOff><xdr:row>12</xdr:row><xdr:rowOff>0</xdr:rowOff></xdr:to>" +
+                "<xdr:graphicFrame macro=\"\"><xdr:nvGraphicFramePr><xdr:cNvPr id=\"2\" name=\"Chart 1\"/><xdr:cNvGraphicFramePr/></xdr:nvGraphicFramePr><xdr:xfrm><a:off x=\"0\" y=\"0\"/><a:ext cx=\"0\" cy=\"0\"/></xdr:xfrm>" +
+                "<a:graphic><a:graphicData uri=\"" + C + "\"><c:chart xmlns:c=\"" + C + "\" r:id=\"rId1\"/></a:graphicData></a:graphic></xdr:graphicFrame><xdr:clientData/></xdr:twoCellAnchor></xdr:wsDr>";
+            string chart = "<c:chartSpace xmlns:c=\"" + C + "\" xmlns:a=\"" + A + "\"><c:roundedCorners val=\"0\"/><c:chart><c:title><c:tx><c:rich><a:bodyPr/><a:p><a:r><a:t>月別売上</a:t></a:r></a:p></c:rich></c:tx><c:overlay val=\"0\"/></c:title>" +
+                "<c:plotArea><c:barChart><c:barDir val=\"col\"/><c:grouping val=\"clustered\"/><c:ser><c:idx val=\"0\"/><c:order val=\"0\"/><c:tx><c:strRef><c:f>Sheet1!$B$1</c:f><c:strCache><c:ptCount val=\"1\"/><c:pt idx=\"0\"><c:v>売上</c:v></c:pt></c:strCache></c:strRef></c:tx>" +
+                "<c:val><c:numRef><c:f>Sheet1!$B$2:$B$4</c:f><c:numCache><c:ptCount val=\"3\"/><c:pt idx=\"0\"><c:v>120</c:v></c:pt><c:pt idx=\"1\"><c:v>150</c:v></c:pt><c:pt idx=\"2\"><c:v>90</c:v></c:pt></c:numCache></c:numRef></c:val></c:ser>" +
+                "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart><c:catAx><c:axId val=\"1\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"b\"/><c:crossAx val=\"2\"/></c:catAx>" +
+                "<c:valAx><c:axId val=\"2\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"l\"/><c:crossAx val=\"1\"/></c:valAx></c:plotArea></c:chart></c:chartSpace>";
+            string template = Template(sheet, ("xl/worksheets/_rels/sheet1.xml.rels", Rels("drawing", "../drawings/drawing1.xml")), ("xl/drawings/drawing1.xml", drawing),
+                ("xl/drawings/_rels/drawing1.xml.rels", Rels("chart", "../charts/chart1.xml")), ("xl/charts/chart1.xml", chart));
+            string output = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.OpenBook(output, template));
+                    Assert.Equal(1, creator.GetChartCount());
+                    var data = creator.GetChartData(0, 96);
+                    creator.CloseBook(false);
+                    Assert.Equal("月別売上", data.chartTitle.text);
+                    var series = Assert.Single(data.plotArea.series);
+                    Assert.Equal("売上", series.text);
+                    Assert.Equal(new[] { 120.0, 150.0, 90.0 }, series.dataPointValues.Select(v => v.yValue));
+                    var p = data.chartPosition;
+                    Assert.Equal(new[] { 1, 10, 2, 0, 5, 0, 12, 0 }, new[] { p.sx, p.sxh, p.sy, p.syv, p.ex, p.exh, p.ey, p.eyv });
+                    Assert.Equal(new[] { 1, 2, 10, 0 }, new[] { data.col, data.row, data.offsetX, data.offsetY });
+                    // columns B to E, 10 digits each, less the offset in B: 40 digit widths - 10 pixels
+                    Assert.Equal(0, (data.width + 10) % 40);
+                    Assert.InRange((data.width + 10) / 40, 6, 12);   // the digit width of an 11 pt font at 96 dpi
+                    Assert.True(data.height > 0);
+                }
+            }
+            finally { File.Delete(template); File.Delete(output); }
+        }
+
+        /// <summary>SizeFree: with no printer here (no DEVMODE) it patches the sheet's printer settings (a DEVMODEW) with the
+        /// size, orientation and paper number 32767 and sets that number in pageSetup; a sheet without them gives MALLOC, as the code does.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void SizeFreeSetsThePaperInThePrinterSettings(bool withPrinterSettings)
+        {
+            string sheet = "<worksheet xmlns=\"" + S.NamespaceName + "\" xmlns:r=\"" + R + "\"><sheetData/>" +
+                (withPrinterSettings ? "<pageSetup orientation=\"portrait\" r:id=\"rId1\"/>" : "") + "</worksheet>";
+            byte[] devmode = new byte[220];
+            devmode[68] = 220;   // dmSize
+            string template = withPrinterSettings
+                ? Template(sheet, ("xl/worksheets/_rels/sheet1.xml.rels", Rels("printerSettings", "../printerSettings/printerSettings1.bin")), ("xl/printerSettings/printerSettings1.bin", devmode))
+                : Template(sheet);
+            string output = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.OpenBook(output, template));
+                    creator.SizeFree(100.5, 200, "");
+                    Assert.Equal(withPrinterSettings ? ErrorNo.NO_ERROR : ErrorNo.MALLOC, creator.ErrorNo);
+                    creator.CloseBook(true);
+                }
+                var pageSetup = Part(output, "xl/worksheets/sheet1.xml").Element(S + "pageSetup");
+                if (!withPrinterSettings)
+                {
+                    Assert.Null(pageSetup?.Attribute("paperSize"));
+                    return;
+                }
+                Assert.Equal("32767", (string)pageSetup.Attribute("paperSize"));
+                byte[] saved;
+                using (var z = ZipFile.OpenRead(output))
+                using (var s = new MemoryStream())
+                {
+                    z.GetEntry("xl/printerSettings/printerSettings1.bin").Open().CopyTo(s);
+                    saved = s.ToArray();
+                }
+                Assert.Equal(220, saved.Length);
+                Assert.Equal(0x0F, BitConverter.ToInt32(saved, 72));   // dmFields: orientation, paper size, length, width
+                Assert.Equal(new short[] { 1, 32767, 2000, 1005 }, Enumerable.Range(0, 4).Select(i => BitConverter.ToInt16(saved, 76 + 2 * i)));
+            }
+            finally { File.Delete(template); File.Delete(output); }
         }
     }
 }
