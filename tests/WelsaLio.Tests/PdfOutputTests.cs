@@ -247,6 +247,38 @@ namespace WelsaLio.Tests
             }
         }
 
+        /// <summary>A template written by LibreOffice (cols and rows say hidden="false") is read back with its widths and heights: the cells show, a hidden="true" row does not.</summary>
+        [Fact]
+        public void LibreOfficeTemplateShowsTheCells()
+        {
+            string template = TempPath(".xlsx"), xlsx = TempPath(".xlsx"), pdf = TempPath(".pdf");
+            try
+            {
+                File.WriteAllBytes(template, XlsxModelTests.MakeBook(
+                    "<worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetFormatPr defaultColWidth=\"11.53515625\" defaultRowHeight=\"12.8\" zeroHeight=\"false\"/>" +
+                    "<cols><col collapsed=\"false\" customWidth=\"true\" hidden=\"false\" max=\"2\" min=\"1\" style=\"0\" width=\"14.22\"/></cols><sheetData>" +
+                    "<row r=\"1\" customFormat=\"false\" ht=\"12.8\" hidden=\"false\" customHeight=\"false\"><c r=\"A1\" t=\"inlineStr\"><is><t>日本語テキスト</t></is></c><c r=\"B1\"><v>45.5</v></c></row>" +
+                    "<row r=\"2\" ht=\"12.8\" hidden=\"true\"><c r=\"A2\" t=\"inlineStr\"><is><t>非表示</t></is></c></row></sheetData></worksheet>"));
+                using (var creator = new Creator())
+                {
+                    creator.OpenBook(xlsx, template);
+                    creator.Pos(0, 3).Str = "発注番号";
+                    creator.CloseBook(true, pdf, false);
+                    Assert.True(creator.IsPdfSaved);
+                }
+                string page = Contents(File.ReadAllBytes(pdf))[0];
+                foreach (string cell in new[] { "日本語テキスト", "発注番号" })
+                    Assert.Contains(Hex(cell), page);
+                Assert.DoesNotContain(Hex("非表示"), page);
+            }
+            finally
+            {
+                File.Delete(pdf);
+                File.Delete(xlsx);
+                File.Delete(template);
+            }
+        }
+
         /// <summary>With a certificate the file is signed (adbe.pkcs7.detached): the byte range is the whole file but the signature, and the CMS signature verifies over it.</summary>
         [Fact]
         public void SignatureCoversTheWholeFile()

@@ -53,7 +53,8 @@ namespace JalvoRia.Xlsx {
 						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref ht, reader);
 						break;
 					case "hidden":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref hidden, reader);
+						// hidden="0" / "false" (LibreOffice) is the default and is dropped: a present hidden means hidden
+						if (reader.Value != "0" && reader.Value != "false") GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref hidden, reader);
 						break;
 					case "customHeight":
 						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref customHeight, reader);

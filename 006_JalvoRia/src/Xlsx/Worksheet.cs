@@ -396,7 +396,8 @@ namespace JalvoRia.Xlsx {
 						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.style, reader);
 						break;
 					case "hidden":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.hidden, reader);
+						// hidden="0" / "false" (LibreOffice) is the default and is dropped: a present hidden means hidden
+						if (reader.Value != "0" && reader.Value != "false") GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.hidden, reader);
 						break;
 					case "bestFit":
 						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.bestFit, reader);
