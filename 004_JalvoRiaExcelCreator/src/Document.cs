@@ -395,6 +395,16 @@ namespace JalvoRia.ExcelCreator
             int x = 0, y = 0, xf = 0, dataType = 0, intData = 0, next = 0;
             double number = 0;
             string text = null, formula = null;
+            // The xfs of all cells first: a merged cell takes the borders of cells read after it.
+            for (int offset = 0; ; offset = 1)
+            {
+                core.GetReadBin(ref x, ref y, ref xf, ref text, ref dataType, ref number, ref intData, ref formula, offset, ref next);
+                if (next == -1)
+                {
+                    break;
+                }
+                cellXf[new Point(x, y)] = xf;
+            }
             for (int offset = 0; ; offset = 1)
             {
                 text = null;

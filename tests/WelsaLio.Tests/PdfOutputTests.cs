@@ -218,6 +218,28 @@ namespace WelsaLio.Tests
             Assert.StartsWith("q " + (72.0 / quality).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0 0 -", Contents(pdf)[0]);
         }
 
+        /// <summary>A box around a merged range is drawn with all four edges: the bottom and right come from cells read after the top-left one.</summary>
+        [Fact]
+        public void MergedRangeBoxHasAllFourEdges()
+        {
+            byte[] pdf = Pdf(c =>
+            {
+                c.XlsxCore.Pos(0, 3, 1, 4).MergeCells = true;
+                c.XlsxCore.Pos(0, 3, 1, 4).Box(JalvoRia.ExcelCreator.Xlsx.BorderStyle.Thin, JalvoRia.ExcelCreator.Xlsx.BoxType.Box, System.Drawing.Color.Black);
+                c.Pos(0, 3).Str = "結合";
+            }, out bool saved, out _);
+            Assert.True(saved);
+            Assert.Equal(4, Regex.Matches(Contents(pdf)[0], @" l S\n").Count);
+        }
+
+        /// <summary>A Quality so low (1 dpi) that font heights round to nothing still writes the PDF instead of dividing by zero.</summary>
+        [Fact]
+        public void TinyQualityStillWritesThePdf()
+        {
+            Pdf(c => c.Pdf.Quality = 1, out bool saved, out _);
+            Assert.True(saved);
+        }
+
         /// <summary>An xls book closed with a PDF name is read back through the xls engine: one page per sheet showing the cells' text.</summary>
         [Fact]
         public void XlsBookClosedWithPdfNameShowsTheCells()

@@ -56,7 +56,7 @@ namespace JalvoRia.PDF.Font
 
         internal int GetHeight()
         {
-            return Ascent + GetDescent();
+            return Math.Max(1, Ascent + GetDescent());
         }
 
         internal int GetInternalLeading()
