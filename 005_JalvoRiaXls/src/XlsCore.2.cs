@@ -515,6 +515,8 @@ namespace JalvoRia.Xls
 			copy.layoutRecords = new List<XlsRecord>(source.layoutRecords);
 			copy.rowRecords = new SortedDictionary<int, byte[]>(source.rowRecords);
 			copy.mergedCells = new List<Rectangle>(source.mergedCells);
+			copy.varNames = new List<KeyValuePair<string, Point>>(source.varNames);
+			copy.featureRecords = source.featureRecords.ConvertAll(r => new XlsRecord(r.id, (byte[])r.data.Clone()));
 			if (insertPosition < 0 || insertPosition > book.sheets.Count)
 				insertPosition = book.sheets.Count;
 			InsertSheet(insertPosition, copy);
@@ -663,6 +665,26 @@ namespace JalvoRia.Xls
 					continue;
 				}
 				sheet.mergedCells[i] = byColumn ? new Rectangle(first, rc.Y, last, rc.Height) : new Rectangle(rc.X, first, rc.Width, last);
+			}
+			// Variable cells move with their cells; those in deleted lines go.
+			for (int i = sheet.varNames.Count - 1; i >= 0; i--)
+			{
+				Point pt = sheet.varNames[i].Value;
+				int v = byColumn ? pt.X : pt.Y;
+				if (v < from + Math.Min(delta, 0)) continue;
+				if (v < from || v + delta > (byColumn ? MAX_COL : MAX_ROW)) { sheet.varNames.RemoveAt(i); continue; }
+				sheet.varNames[i] = new KeyValuePair<string, Point>(sheet.varNames[i].Key, byColumn ? new Point(v + delta, pt.Y) : new Point(pt.X, v + delta));
+			}
+			// Hyperlinks (HLINK, and HLINKTOOLTIP after its rt) start with their Ref8U: rows, then columns.
+			foreach (XlsRecord r in sheet.featureRecords)
+			{
+				if (r.id != XlsFile.HLINK && r.id != XlsFile.HLINKTOOLTIP) continue;
+				int p = (r.id == XlsFile.HLINK ? 0 : 2) + (byColumn ? 4 : 0);
+				for (int k = p; k < p + 4; k += 2)
+				{
+					int v = XlsBitConverter.ToUInt16(r.data, k);
+					if (v >= from) Array.Copy(BitConverter.GetBytes((ushort)Math.Min(v + delta, byColumn ? MAX_COL : MAX_ROW)), 0, r.data, k, 2);
+				}
 			}
 			ShiftFormulaReferences(byColumn, from, delta);
 		}
@@ -813,22 +835,26 @@ namespace JalvoRia.Xls
 
 		/// <summary>
 		/// Last cell holding a value (MaxData) or any cell at all, blank formatted ones included
-		/// (MaxArea): TOP_LEFT gives the first row and column, BOTTOM_RIGHT the last; (-1, -1) on an
-		/// empty sheet.
+		/// (MaxArea), as the xlsx engine gives it: the last row, with the column of its last cell
+		/// (TOP_LEFT) or the last column of the sheet (BOTTOM_RIGHT); (-1, -1) and AUTO_SET_OPEN
+		/// on an empty sheet.
 		/// </summary>
 		Point GetExtent(MaxEndPoint maxEndPoint, bool valuesOnly)
 		{
 			if (!IsValid()) return new Point(-1, -1);
-			int minX = int.MaxValue, minY = int.MaxValue, maxX = -1, maxY = -1;
+			int lastX = -1, lastY = -1, maxX = -1;
 			foreach (var line in book.Sheet.rows)
 				foreach (var pair in line.Value)
 				{
 					if (valuesOnly && pair.Value.value == null) continue;
-					minX = Math.Min(minX, pair.Key); maxX = Math.Max(maxX, pair.Key);
-					minY = Math.Min(minY, line.Key); maxY = Math.Max(maxY, line.Key);
+					lastX = pair.Key; lastY = line.Key; maxX = Math.Max(maxX, pair.Key);
 				}
-			if (maxX < 0) return new Point(-1, -1);
-			return maxEndPoint == MaxEndPoint.TOP_LEFT ? new Point(minX, minY) : new Point(maxX, maxY);
+			if (lastY < 0)
+			{
+				SetError(ErrorNo.AUTO_SET_OPEN);
+				return new Point(-1, -1);
+			}
+			return maxEndPoint == MaxEndPoint.TOP_LEFT ? new Point(lastX, lastY) : new Point(maxX, lastY);
 		}
 
 		internal Point MaxData(MaxEndPoint maxEndPoint)

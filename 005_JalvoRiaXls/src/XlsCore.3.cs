@@ -624,6 +624,7 @@ namespace JalvoRia.Xls
 			if (cells.Count == 0)
 			{
 				SetError(ErrorNo.NoVarName);
+				SelectNothing(ErrorNo.NOT_FIND);
 				return;
 			}
 			List<Point> moved = new List<Point>();
@@ -635,6 +636,7 @@ namespace JalvoRia.Xls
 			if (moved.Count == 0)
 			{
 				SetError(ErrorNo.NoCell);
+				SelectNothing(ErrorNo.CELL_POS);
 				return;
 			}
 			book.area = new Rectangle(moved[0].X, moved[0].Y, 1, 1);

@@ -46,6 +46,8 @@ namespace JalvoRia.Xls
 		VarInsertMode varInsertMode;
 		VarNameMode varNameMode;
 		uint waitTimeout;
+		/// <summary>Error of the last Pos or Cell that found no cell; what follows acts on no cell and gives it.</summary>
+		ErrorNo selectError;
 
 		internal ErrorNo ErrorNo => errorNo;
 
@@ -303,6 +305,7 @@ namespace JalvoRia.Xls
 			if (!ParseArea(cell, out rc))
 			{
 				SetError(ErrorNo.FARGS_ERR);
+				SelectNothing(ErrorNo.CELL_POS);
 				return this;
 			}
 			rc.Offset(cx, cy);
@@ -327,10 +330,18 @@ namespace JalvoRia.Xls
 			if (sx < 0 || sy < 0 || ex < sx || ey < sy || ex > MAX_COL || ey > MAX_ROW)
 			{
 				SetError(ErrorNo.FARGS_ERR);
+				SelectNothing(ErrorNo.CELL_POS);
 				return;
 			}
 			book.area = new Rectangle(sx, sy, ex - sx + 1, ey - sy + 1);
 			book.varCells = null;
+		}
+
+		/// <summary>No cell selected: reads give an empty cell, writes change nothing and give err.</summary>
+		void SelectNothing(ErrorNo err)
+		{
+			book.varCells = new List<Point>();
+			selectError = err;
 		}
 
 		/// <summary>
@@ -378,6 +389,7 @@ namespace JalvoRia.Xls
 		{
 			if (book.varCells != null)
 			{
+				if (book.varCells.Count == 0) SetError(selectError);
 				foreach (Point p in book.varCells) yield return p;
 				yield break;
 			}
@@ -387,7 +399,7 @@ namespace JalvoRia.Xls
 					yield return new Point(x, y);
 		}
 
-		XlsCellData TopLeftCell => book.Sheet.GetCell(book.area.X, book.area.Y);
+		XlsCellData TopLeftCell => book.varCells != null && book.varCells.Count == 0 ? null : book.Sheet.GetCell(book.area.X, book.area.Y);
 
 		internal void GetCurrentPos(ref int x, ref int y)
 		{
@@ -650,6 +662,8 @@ namespace JalvoRia.Xls
 		{
 			if (xf >= book.xfs.Count) return "";
 			ushort ifmt = XlsBitConverter.ToUInt16(book.xfs[xf], 2);
+			// As in the xlsx engine, General (0) gives no text.
+			if (ifmt == 0) return "";
 			string format;
 			if (book.formats.TryGetValue(ifmt, out format)) return format;
 			return JalvoRia.Xlsx.CT_numFmt.GetBuiltinNumFmt(ifmt) ?? "";

@@ -154,6 +154,81 @@ namespace WelsaLio.Tests
             Assert.Equal(text, XlsFormula.Decompile(rgce, 0, 0, new XlsBookInfo(), new List<XlsRecord>()));
         }
 
+        /// <summary>A Pos or Cell that finds no cell (unknown variable, bad reference, past column IV) makes the next write an error that changes nothing, as in the xlsx engine; before, it went to the cell selected earlier.</summary>
+        [Fact]
+        public void WriteToNoCellChangesNothing()
+        {
+            string path = TempXls();
+            using (var creator = new Creator())
+            {
+                creator.CreateBook(path, 1, xlsVersion.ver2003);
+                creator.Cell("B2").Value = "keep";
+                creator.Cell("**nope").Value = 1;
+                Assert.Equal(ErrorNo.NOT_FIND, creator.ErrorNo);
+                creator.Cell("ZZZ").Str = "x";
+                Assert.Equal(ErrorNo.CELL_POS, creator.ErrorNo);
+                creator.Pos(256, 0).Value = 2;
+                Assert.Equal(ErrorNo.CELL_POS, creator.ErrorNo);
+                Assert.Equal("keep", creator.Cell("B2").Str);
+                creator.CloseBook(false);
+            }
+        }
+
+        /// <summary>GetMaxArea / GetMaxData give the last row with the column of its last cell (TOP_LEFT) or the last column (BOTTOM_RIGHT), and a General cell has no format text, as in the xlsx engine.</summary>
+        [Fact]
+        public void MaxDataAndGeneralFormatFollowXlsx()
+        {
+            string path = TempXls();
+            using (var creator = new Creator())
+            {
+                creator.CreateBook(path, 1, xlsVersion.ver2003);
+                creator.Cell("D1").Value = 1;
+                creator.Cell("B5").Value = 2;
+                Assert.Equal(new System.Drawing.Point(1, 4), creator.GetMaxArea());
+                Assert.Equal(new System.Drawing.Point(3, 4), creator.GetMaxData());
+                Assert.Equal("", creator.Cell("B5").Attr.Format);
+                creator.CloseBook(false);
+            }
+        }
+
+        /// <summary>Inserted rows and columns move the "**" variables and the hyperlinks of a template with their cells; a copied sheet keeps its own.</summary>
+        [Fact]
+        public void InsertMovesVariablesAndHyperlinks()
+        {
+            string template = TempXls(), path = TempXls();
+            var book = new XlsBookInfo();
+            XlsFile.InitNewBook(book, 1, "Arial", 10);
+            book.sheets[0].GetOrAddCell(0, 2).value = "**qty";
+            byte[] url = System.Text.Encoding.Unicode.GetBytes("https://example.com/\0");
+            byte[] link = new byte[8 + 16 + 8 + 16 + 4 + url.Length];
+            link[0] = link[2] = 3; link[4] = link[6] = 1;                      // B4
+            link[24] = 2; link[28] = 3;                                          // version, hasMoniker | isAbsolute
+            new Guid("79EAC9E0-BAF9-11CE-8C82-00AA004BA90B").ToByteArray().CopyTo(link, 32);
+            BitConverter.GetBytes(url.Length).CopyTo(link, 48);
+            url.CopyTo(link, 52);
+            book.sheets[0].featureRecords.Add(new XlsRecord(XlsFile.HLINK, link));
+            XlsFile.Write(template, book);
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.OpenBook(path, template));
+                    creator.CopySheet(0, 1, "Copy");
+                    creator.SheetNo = 0;
+                    creator.RowInsert(1, 2);
+                    creator.ColumnInsert(0, 1);
+                    Assert.Equal(new System.Drawing.Point(1, 4), creator.GetVarNamePos("**qty", 0));
+                    var moved = creator.GetHyperlink(0).cellPosition;
+                    Assert.Equal(new[] { 2, 5 }, new[] { moved.sx, moved.sy });
+                    creator.SheetNo = 1;
+                    Assert.Equal(new System.Drawing.Point(0, 2), creator.GetVarNamePos("**qty", 0));
+                    Assert.Equal(3, creator.GetHyperlink(0).cellPosition.sy);
+                    creator.CloseBook(false);
+                }
+            }
+            finally { File.Delete(template); File.Delete(path); }
+        }
+
         static List<Tuple<ushort, byte[]>> Records(byte[] stream)
         {
             var list = new List<Tuple<ushort, byte[]>>();
