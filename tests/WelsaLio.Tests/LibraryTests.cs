@@ -24,7 +24,7 @@ namespace WelsaLio.Tests
         static string Rels(string type, string target) =>
             "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + R + "/" + type + "\" Target=\"" + target + "\"/></Relationships>";
 
-        /// <summary>A one-sheet template (XlsxModelTests.MakeBook) with more parts; text parts are UTF-8.</summary>
+        /// <summary>A one-sheet template (XlsxModelTests.MakeBook) with more parts, or parts replaced; text parts are UTF-8.</summary>
         static string Template(string sheetXml, params (string name, object data)[] parts)
         {
             string path = TempXlsx();
@@ -34,9 +34,10 @@ namespace WelsaLio.Tests
                 ms.Write(book, 0, book.Length);
                 using (var z = new ZipArchive(ms, ZipArchiveMode.Update, true))
                     foreach (var (name, data) in parts)
-                        using (var s = z.CreateEntry(name).Open())
+                        using (var s = (z.GetEntry(name) ?? z.CreateEntry(name)).Open())
                         {
                             byte[] bytes = data as byte[] ?? Encoding.UTF8.GetBytes((string)data);
+                            s.SetLength(0);
                             s.Write(bytes, 0, bytes.Length);
                         }
                 File.WriteAllBytes(path, ms.ToArray());
@@ -271,6 +272,83 @@ namespace WelsaLio.Tests
                 Assert.Equal(220, saved.Length);
                 Assert.Equal(0x0F, BitConverter.ToInt32(saved, 72));   // dmFields: orientation, paper size, length, width
                 Assert.Equal(new short[] { 1, 32767, 2000, 1005 }, Enumerable.Range(0, 4).Select(i => BitConverter.ToInt16(saved, 76 + 2 * i)));
+            }
+            finally { File.Delete(template); File.Delete(output); }
+        }
+
+        /// <summary>A LibreOffice-written template: xsd:boolean "true"/"false" in dataValidation attributes and in a dxf's
+        /// font and protection are read as 1/0 (GetDataValidation and GetConditionalFormatting threw FormatException).</summary>
+        [Fact]
+        public void BooleanTrueFalseAttributesOfTemplateAreRead()
+        {
+            string sheet = "<worksheet xmlns=\"" + S.NamespaceName + "\"><sheetData><row r=\"2\"><c r=\"B2\"><v>5</v></c></row></sheetData>" +
+                "<conditionalFormatting sqref=\"B2\"><cfRule type=\"cellIs\" dxfId=\"0\" priority=\"1\" operator=\"greaterThan\"><formula>4</formula></cfRule></conditionalFormatting>" +
+                "<dataValidations count=\"1\"><dataValidation type=\"whole\" operator=\"between\" allowBlank=\"true\" showErrorMessage=\"true\" showInputMessage=\"false\" sqref=\"B2\"><formula1>1</formula1><formula2>10</formula2></dataValidation></dataValidations></worksheet>";
+            string styles = "<styleSheet xmlns=\"" + S.NamespaceName + "\"><fonts count=\"1\"><font><sz val=\"11\"/><name val=\"Calibri\"/></font></fonts><fills count=\"2\"><fill><patternFill patternType=\"none\"/></fill><fill><patternFill patternType=\"gray125\"/></fill></fills>" +
+                "<borders count=\"1\"><border><left/><right/><top/><bottom/><diagonal/></border></borders><cellStyleXfs count=\"1\"><xf numFmtId=\"0\" fontId=\"0\" fillId=\"0\" borderId=\"0\"/></cellStyleXfs><cellXfs count=\"1\"><xf numFmtId=\"0\" fontId=\"0\" fillId=\"0\" borderId=\"0\" xfId=\"0\"/></cellXfs>" +
+                "<dxfs count=\"1\"><dxf><font><b val=\"true\"/><i val=\"false\"/></font><protection locked=\"true\" hidden=\"true\"/></dxf></dxfs></styleSheet>";
+            string template = Template(sheet, ("xl/styles.xml", styles));
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.ReadBook(template));
+                    var validation = creator.GetDataValidation(0);
+                    Assert.Equal(new[] { 1, 1, 0 }, new[] { validation.allowBlank, validation.showErrorMessage, validation.showInputMessage });
+                    var dxf = Assert.Single(creator.GetConditionalFormatting(0).cfRules).dxf;
+                    Assert.Equal(new[] { 1, 0, 1, 1 }, new[] { dxf.b, dxf.i, dxf.fLocked, dxf.fHidden });
+                    creator.CloseBook(false);
+                }
+            }
+            finally { File.Delete(template); }
+        }
+
+        /// <summary>Size with only some settings passes -2 for the others, which stay as they are (they gave an error and no paper).</summary>
+        [Fact]
+        public void SizeWithPaperOnlyKeepsScaleAndOrientation()
+        {
+            string path = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    creator.CreateBook(path, 1, xlsxVersion.ver2016);
+                    creator.Size(PageOrientation.Landscape, 80, System.Drawing.Printing.PaperKind.A3);
+                    creator.Size(System.Drawing.Printing.PaperKind.B5);
+                    Assert.Equal(ErrorNo.NO_ERROR, creator.ErrorNo);
+                    creator.CloseBook(true);
+                }
+                var pageSetup = Part(path, "xl/worksheets/sheet1.xml").Element(S + "pageSetup");
+                Assert.Equal(new[] { "13", "80", "landscape" }, new[] { "paperSize", "scale", "orientation" }.Select(a => (string)pageSetup.Attribute(a)));
+            }
+            finally { File.Delete(path); }
+        }
+
+        /// <summary>CopySheet of a template sheet keeps its ** variable names (their cells were cleared when the template was opened).</summary>
+        [Fact]
+        public void CopiedTemplateSheetKeepsVariableNames()
+        {
+            string template = Template("<worksheet xmlns=\"" + S.NamespaceName + "\"><sheetData><row r=\"1\"><c r=\"A1\" t=\"inlineStr\"><is><t>**title</t></is></c></row></sheetData></worksheet>");
+            string output = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.OpenBook(output, template));
+                    creator.CopySheet(0, 1, "Copy");
+                    creator.SheetNo = 1;
+                    Assert.True(creator.VarCheck("**title"));
+                    creator.Cell("**title").Str = "copied";
+                    Assert.Equal(ErrorNo.NO_ERROR, creator.ErrorNo);
+                    creator.CloseBook(true);
+                }
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.ReadBook(output));
+                    creator.SheetNo = creator.SheetNo2("Copy");
+                    Assert.Equal("copied", creator.Cell("A1").Str);
+                    creator.CloseBook(false);
+                }
             }
             finally { File.Delete(template); File.Delete(output); }
         }

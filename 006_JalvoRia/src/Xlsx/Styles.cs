@@ -875,6 +875,8 @@ namespace JalvoRia.Xlsx {
 					}
 				}
 			}
+			// val="true"/"false" (xsd:boolean) as the "1"/"0" that XlsxCore reads in dxf fonts with Convert.ToInt32
+			foreach (CT_COMMON_has_val_only f in new[] { b, i, strike }) if (f != null && f.val != null && (f.val.value == "true" || f.val.value == "false")) f.val.value = (f.val.value == "true") ? "1" : "0";
 			SetFontKey();
 			return true;
 		}
@@ -1643,6 +1645,8 @@ namespace JalvoRia.Xlsx {
 						break;
 					}
 				}
+				// "true"/"false" (LibreOffice) as the "1"/"0" that XlsxCore reads with Int16.TryParse
+				foreach (XlsxBaseAttr a in new[] { locked, hidden }) if (a != null && (a.value == "true" || a.value == "false")) a.value = (a.value == "true") ? "1" : "0";
 				reader.MoveToElement();
 			}
 			if (reader.IsEmptyElement) {

@@ -1008,6 +1008,8 @@ namespace JalvoRia.Xlsx {
 						break;
 					}
 				}
+				// "true"/"false" (LibreOffice) as the "1"/"0" that XlsxCore.GetDataValidation reads with Convert.ToInt32
+				foreach (XlsxBaseAttr a in new[] { allowBlank, showInputMessage, showErrorMessage }) if (a != null && (a.value == "true" || a.value == "false")) a.value = (a.value == "true") ? "1" : "0";
 				reader.MoveToElement();
 			}
 			if (reader.IsEmptyElement) {

@@ -865,9 +865,13 @@ namespace JalvoRia.Xlsx
                 return false;
             }
 
-            // 複製したグラフの参照を新しいシートに向ける
             if (sourceSheetData != null)
             {
+                // 複製元の変数名 (テンプレートを開いた時に値を消したセルのもの) も引き継ぐ
+                var names = new XlsxVarName();
+                sourceSheetData.varName.CopyTo(ref names);
+                foreach (XlsxVarNameDef def in names.searchTable) sheetData.varName.SearchVarNameNo(def, true);
+                // 複製したグラフの参照を新しいシートに向ける
                 int sourceIndex = this.sheetDataList.IndexOf(sourceSheetData);
                 foreach (var chart in charts)
                 {

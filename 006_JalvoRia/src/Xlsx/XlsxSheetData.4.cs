@@ -212,24 +212,24 @@ namespace JalvoRia.Xlsx
         }
 
         /// <summary>
-        /// 用紙サイズ、倍率 (10～400)、向き (1 横, 2 縦, 0 既定)、ページの順序 (0 下へ, 1 右へ) を設定する。-1 の値は変えない
+        /// 用紙サイズ、倍率 (10～400)、向き (1 横, 2 縦, 0 既定)、ページの順序 (0 下へ, 1 右へ) を設定する。負の値 (Creator の -2 も) は変えない
         /// </summary>
         internal bool SetPageSetup(int paperSize, int scale, int orientation, int order)
         {
-            if (scale != -1 && (scale < 10 || scale > 400))
+            if (scale >= 0 && (scale < 10 || scale > 400))
             {
                 return false;
             }
             CT_pageSetup pageSetup = CreatePageSetup();
-            if (paperSize != -1)
+            if (paperSize >= 0)
             {
                 SetAttr(pageSetup, ref pageSetup.paperSize, "paperSize", paperSize.ToString());
             }
-            if (scale != -1)
+            if (scale >= 0)
             {
                 SetAttr(pageSetup, ref pageSetup.scale, "scale", scale.ToString());
             }
-            if (orientation != -1)
+            if (orientation >= 0)
             {
                 string value = (orientation == 1) ? "landscape" : (orientation == 2) ? "portrait" : "default";
                 SetAttr(pageSetup, ref pageSetup.orientation, "orientation", value);
