@@ -352,5 +352,27 @@ namespace WelsaLio.Tests
             }
             finally { File.Delete(template); File.Delete(output); }
         }
+
+        /// <summary>A value for a range on a template whose sheet has no sheetFormatPr (it is optional) fills every cell of the range
+        /// (the new rows' custom-height check read the missing element: NullReferenceException, NanValue and nothing written).</summary>
+        [Fact]
+        public void RangeValueOnTemplateWithoutSheetFormatFillsEveryCell()
+        {
+            string template = Template("<worksheet xmlns=\"" + S.NamespaceName + "\"><sheetData/></worksheet>");
+            string output = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.OpenBook(output, template));
+                    creator.Pos(0, 8, 2, 9).Value = "m";
+                    Assert.Equal(ErrorNo.NO_ERROR, creator.ErrorNo);
+                    creator.CloseBook(true);
+                }
+                var cells = Part(output, "xl/worksheets/sheet1.xml").Descendants(S + "c").Select(c => (string)c.Attribute("r"));
+                Assert.Equal(new[] { "A9", "B9", "C9", "A10", "B10", "C10" }, cells);
+            }
+            finally { File.Delete(template); File.Delete(output); }
+        }
     }
 }

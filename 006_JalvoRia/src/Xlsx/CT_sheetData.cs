@@ -193,7 +193,7 @@ namespace JalvoRia.Xlsx {
 						// New rows only: when the sheet format says rows have a custom height, the
 						// row gets that default height and customHeight="1". A copied row keeps
 						// the height of its source.
-						if ( !useSource && ( parentSheet.xlsxSheetData.worksheet.sheetFormatPr.customHeight != null && parentSheet.xlsxSheetData.worksheet.sheetFormatPr.customHeight.value == "1" ) ) {
+						if ( !useSource && ( parentSheet.xlsxSheetData.worksheet.sheetFormatPr != null && parentSheet.xlsxSheetData.worksheet.sheetFormatPr.customHeight != null && parentSheet.xlsxSheetData.worksheet.sheetFormatPr.customHeight.value == "1" ) ) {
 								if ( !XlsxBaseAttr.IsValid( row.ht ) ) {
 										row.ht = new XlsxBaseAttr();
 										row.ht.name = parentSheet.xlsxSheetData.worksheet.sheetFormatPr.defaultRowHeight.name;
