@@ -461,9 +461,9 @@ namespace JalvoRia.Xlsx {
 	}
 
 	/// <summary>
-	/// 棒グラフ (c:barChart / c:bar3DChart)。系列と軸IDは mainNodeList に入る。
+	/// 棒・折れ線・円・ドーナツグラフに共通の要素。系列と軸IDは mainNodeList に入る。
 	/// </summary>
-	internal class CT_CHART_barChart : XlsxBase {
+	internal abstract class CT_CHART_chartGroup : XlsxBase {
 		internal CT_COMMON_has_val_only barDir;
 		internal CT_COMMON_has_val_only grouping;
 		internal CT_COMMON_has_val_only varyColors;
@@ -473,10 +473,10 @@ namespace JalvoRia.Xlsx {
 		internal CT_COMMON_has_val_only firstSliceAng;
 		internal CT_COMMON_has_val_only holeSize;
 
-		public CT_CHART_barChart() {
+		protected CT_CHART_chartGroup() {
 		}
 
-		public CT_CHART_barChart(XmlReader reader, XlsxBase parent) {
+		protected CT_CHART_chartGroup(XmlReader reader, XlsxBase parent) {
 			SetParent(parent, null);
 			GetElementData(reader);
 		}
@@ -554,297 +554,50 @@ namespace JalvoRia.Xlsx {
 				}
 			}
 			return true;
+		}
+	}
+
+	/// <summary>
+	/// 棒グラフ (c:barChart / c:bar3DChart)。系列と軸IDは mainNodeList に入る。
+	/// </summary>
+	internal class CT_CHART_barChart : CT_CHART_chartGroup {
+		public CT_CHART_barChart() {
+		}
+
+		public CT_CHART_barChart(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
 	/// <summary>
 	/// 折れ線グラフ (c:lineChart / c:line3DChart)。系列と軸IDは mainNodeList に入る。
 	/// </summary>
-	internal class CT_CHART_lineChart : XlsxBase {
-		internal CT_COMMON_has_val_only barDir;
-		internal CT_COMMON_has_val_only grouping;
-		internal CT_COMMON_has_val_only varyColors;
-		internal CT_CHART_dLbls dLbls;
-		internal CT_COMMON_has_val_only gapWidth;
-		internal CT_COMMON_has_val_only overlap;
-		internal CT_COMMON_has_val_only firstSliceAng;
-		internal CT_COMMON_has_val_only holeSize;
-
+	internal class CT_CHART_lineChart : CT_CHART_chartGroup {
 		public CT_CHART_lineChart() {
 		}
 
-		public CT_CHART_lineChart(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		protected override void Dispose(bool disposing) {
-			if (!disposed) {
-				if (disposing) {
-					barDir = null;
-					grouping = null;
-					varyColors = null;
-					dLbls = null;
-					gapWidth = null;
-					overlap = null;
-					firstSliceAng = null;
-					holeSize = null;
-				}
-			}
-			base.Dispose(disposing);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					LearnAttribute(reader.Name, reader.Value);
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					switch (reader.Name) {
-					case "c:barDir":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.barDir, reader);
-						break;
-					case "c:grouping":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.grouping, reader);
-						break;
-					case "c:varyColors":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.varyColors, reader);
-						break;
-					case "c:ser":
-						GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_CHART_ser>(reader);
-						break;
-					case "c:dLbls":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.dLbls, reader);
-						break;
-					case "c:gapWidth":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.gapWidth, reader);
-						break;
-					case "c:overlap":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.overlap, reader);
-						break;
-					case "c:firstSliceAng":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.firstSliceAng, reader);
-						break;
-					case "c:holeSize":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.holeSize, reader);
-						break;
-					case "c:axId":
-						GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_COMMON_has_val_only>(reader);
-						break;
-					default:
-						AppendDefaultNodeList(reader);
-						break;
-					}
-				}
-			}
-			return true;
+		public CT_CHART_lineChart(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
 	/// <summary>
 	/// 円グラフ (c:pieChart / c:pie3DChart)。系列は mainNodeList に入る。
 	/// </summary>
-	internal class CT_CHART_pieChart : XlsxBase {
-		internal CT_COMMON_has_val_only barDir;
-		internal CT_COMMON_has_val_only grouping;
-		internal CT_COMMON_has_val_only varyColors;
-		internal CT_CHART_dLbls dLbls;
-		internal CT_COMMON_has_val_only gapWidth;
-		internal CT_COMMON_has_val_only overlap;
-		internal CT_COMMON_has_val_only firstSliceAng;
-		internal CT_COMMON_has_val_only holeSize;
-
+	internal class CT_CHART_pieChart : CT_CHART_chartGroup {
 		public CT_CHART_pieChart() {
 		}
 
-		public CT_CHART_pieChart(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		protected override void Dispose(bool disposing) {
-			if (!disposed) {
-				if (disposing) {
-					barDir = null;
-					grouping = null;
-					varyColors = null;
-					dLbls = null;
-					gapWidth = null;
-					overlap = null;
-					firstSliceAng = null;
-					holeSize = null;
-				}
-			}
-			base.Dispose(disposing);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					LearnAttribute(reader.Name, reader.Value);
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					switch (reader.Name) {
-					case "c:barDir":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.barDir, reader);
-						break;
-					case "c:grouping":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.grouping, reader);
-						break;
-					case "c:varyColors":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.varyColors, reader);
-						break;
-					case "c:ser":
-						GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_CHART_ser>(reader);
-						break;
-					case "c:dLbls":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.dLbls, reader);
-						break;
-					case "c:gapWidth":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.gapWidth, reader);
-						break;
-					case "c:overlap":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.overlap, reader);
-						break;
-					case "c:firstSliceAng":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.firstSliceAng, reader);
-						break;
-					case "c:holeSize":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.holeSize, reader);
-						break;
-					case "c:axId":
-						GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_COMMON_has_val_only>(reader);
-						break;
-					default:
-						AppendDefaultNodeList(reader);
-						break;
-					}
-				}
-			}
-			return true;
+		public CT_CHART_pieChart(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
 	/// <summary>
 	/// ドーナツグラフ (c:doughnutChart)。系列は mainNodeList に入る。
 	/// </summary>
-	internal class CT_CHART_doughnutChart : XlsxBase {
-		internal CT_COMMON_has_val_only barDir;
-		internal CT_COMMON_has_val_only grouping;
-		internal CT_COMMON_has_val_only varyColors;
-		internal CT_CHART_dLbls dLbls;
-		internal CT_COMMON_has_val_only gapWidth;
-		internal CT_COMMON_has_val_only overlap;
-		internal CT_COMMON_has_val_only firstSliceAng;
-		internal CT_COMMON_has_val_only holeSize;
-
+	internal class CT_CHART_doughnutChart : CT_CHART_chartGroup {
 		public CT_CHART_doughnutChart() {
 		}
 
-		public CT_CHART_doughnutChart(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		protected override void Dispose(bool disposing) {
-			if (!disposed) {
-				if (disposing) {
-					barDir = null;
-					grouping = null;
-					varyColors = null;
-					dLbls = null;
-					gapWidth = null;
-					overlap = null;
-					firstSliceAng = null;
-					holeSize = null;
-				}
-			}
-			base.Dispose(disposing);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					LearnAttribute(reader.Name, reader.Value);
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					switch (reader.Name) {
-					case "c:barDir":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.barDir, reader);
-						break;
-					case "c:grouping":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.grouping, reader);
-						break;
-					case "c:varyColors":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.varyColors, reader);
-						break;
-					case "c:ser":
-						GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_CHART_ser>(reader);
-						break;
-					case "c:dLbls":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.dLbls, reader);
-						break;
-					case "c:gapWidth":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.gapWidth, reader);
-						break;
-					case "c:overlap":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.overlap, reader);
-						break;
-					case "c:firstSliceAng":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.firstSliceAng, reader);
-						break;
-					case "c:holeSize":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.holeSize, reader);
-						break;
-					case "c:axId":
-						GET_ELEMNTDATA_MACRO_CHILD_ARRAY<CT_COMMON_has_val_only>(reader);
-						break;
-					default:
-						AppendDefaultNodeList(reader);
-						break;
-					}
-				}
-			}
-			return true;
+		public CT_CHART_doughnutChart(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
