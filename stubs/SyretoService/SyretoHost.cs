@@ -57,7 +57,10 @@ namespace WelsaLio.SyretoService
 
     public void Dispose()
     {
-      this.domain.Stop();
+      // The domain is unloaded from here, outside it: unloading it from a call into it would
+      // leave a thread abort pending on the calling thread.
+      AppDomain appDomain = this.domain.Stop();
+      AppDomain.Unload(appDomain);
       try { Directory.Delete(this.root, true); } catch (IOException) { }
     }
   }
@@ -78,10 +81,10 @@ namespace WelsaLio.SyretoService
       this.listener.BeginGetContext(OnContext, null);
     }
 
-    public void Stop()
+    public AppDomain Stop()
     {
       this.listener.Close();
-      HttpRuntime.UnloadAppDomain();
+      return AppDomain.CurrentDomain;
     }
 
     public override object InitializeLifetimeService()
