@@ -902,177 +902,33 @@ namespace JalvoRia.Xlsx {
 	/// <summary>
 	/// グラフのフォント (a:latin)
 	/// </summary>
-	internal class CT_CHART_latin : XlsxBase {
-		internal XlsxBaseAttr typeface;
-		internal XlsxBaseAttr panose;
-		internal XlsxBaseAttr pitchFamily;
-		internal XlsxBaseAttr charset;
-
+	internal class CT_CHART_latin : CT_textFont {
 		public CT_CHART_latin() {
 		}
 
-		public CT_CHART_latin(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					switch (reader.Name) {
-					case "typeface":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.typeface, reader);
-						break;
-					case "panose":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.panose, reader);
-						break;
-					case "pitchFamily":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.pitchFamily, reader);
-						break;
-					case "charset":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.charset, reader);
-						break;
-					default:
-						LearnAttribute(reader.Name, reader.Value);
-						break;
-					}
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					AppendDefaultNodeList(reader);
-				}
-			}
-			return true;
+		public CT_CHART_latin(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
 	/// <summary>
 	/// グラフの東アジアのフォント (a:ea)
 	/// </summary>
-	internal class CT_CHART_ea : XlsxBase {
-		internal XlsxBaseAttr typeface;
-		internal XlsxBaseAttr panose;
-		internal XlsxBaseAttr pitchFamily;
-		internal XlsxBaseAttr charset;
-
+	internal class CT_CHART_ea : CT_textFont {
 		public CT_CHART_ea() {
 		}
 
-		public CT_CHART_ea(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					switch (reader.Name) {
-					case "typeface":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.typeface, reader);
-						break;
-					case "panose":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.panose, reader);
-						break;
-					case "pitchFamily":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.pitchFamily, reader);
-						break;
-					case "charset":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.charset, reader);
-						break;
-					default:
-						LearnAttribute(reader.Name, reader.Value);
-						break;
-					}
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					AppendDefaultNodeList(reader);
-				}
-			}
-			return true;
+		public CT_CHART_ea(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
 	/// <summary>
 	/// グラフの複雑な文字のフォント (a:cs)
 	/// </summary>
-	internal class CT_CHART_cs : XlsxBase {
-		internal XlsxBaseAttr typeface;
-		internal XlsxBaseAttr panose;
-		internal XlsxBaseAttr pitchFamily;
-		internal XlsxBaseAttr charset;
-
+	internal class CT_CHART_cs : CT_textFont {
 		public CT_CHART_cs() {
 		}
 
-		public CT_CHART_cs(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					switch (reader.Name) {
-					case "typeface":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.typeface, reader);
-						break;
-					case "panose":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.panose, reader);
-						break;
-					case "pitchFamily":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.pitchFamily, reader);
-						break;
-					case "charset":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.charset, reader);
-						break;
-					default:
-						LearnAttribute(reader.Name, reader.Value);
-						break;
-					}
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					AppendDefaultNodeList(reader);
-				}
-			}
-			return true;
+		public CT_CHART_cs(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
