@@ -1562,90 +1562,13 @@ namespace JalvoRia.Xlsx {
 
 	/// <summary>
 	/// テーマの色 (a:schemeClr)
+	/// 内容 (val と色の変換) は a:srgbClr と同じ。
 	/// </summary>
-	internal class CT_schemeClr : XlsxBase {
-		internal XlsxBaseAttr val;
-		internal CT_COMMON_has_val_only alpha;
-		internal CT_COMMON_has_val_only lumMod;
-		internal CT_COMMON_has_val_only lumOff;
-		internal CT_COMMON_has_val_only shade;
-		internal CT_COMMON_has_val_only tint;
-		internal CT_COMMON_has_val_only satMod;
-
+	internal class CT_schemeClr : CT_srgbClr {
 		public CT_schemeClr() {
 		}
 
-		public CT_schemeClr(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		protected override void Dispose(bool disposing) {
-			if (!disposed) {
-				if (disposing) {
-					alpha = null;
-					lumMod = null;
-					lumOff = null;
-					shade = null;
-					tint = null;
-					satMod = null;
-				}
-			}
-			base.Dispose(disposing);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					switch (reader.Name) {
-					case "val":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.val, reader);
-						break;
-					default:
-						LearnAttribute(reader.Name, reader.Value);
-						break;
-					}
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					switch (reader.Name) {
-					case "a:alpha":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.alpha, reader);
-						break;
-					case "a:lumMod":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.lumMod, reader);
-						break;
-					case "a:lumOff":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.lumOff, reader);
-						break;
-					case "a:shade":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.shade, reader);
-						break;
-					case "a:tint":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.tint, reader);
-						break;
-					case "a:satMod":
-						GET_ELEMNTDATA_MACRO_CHILD_NODE(ref this.satMod, reader);
-						break;
-					default:
-						AppendDefaultNodeList(reader);
-						break;
-					}
-				}
-			}
-			return true;
+		public CT_schemeClr(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 

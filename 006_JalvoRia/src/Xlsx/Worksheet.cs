@@ -1544,48 +1544,13 @@ namespace JalvoRia.Xlsx {
 
 	/// <summary>
 	/// VML描画パートの参照 (legacyDrawing / legacyDrawingHF)
+	/// 内容 (r:id) は drawing と同じ。
 	/// </summary>
-	internal class CT_legacyDrawing : XlsxBase {
-		internal XlsxBaseAttr r_id;
-
+	internal class CT_legacyDrawing : CT_drawing {
 		public CT_legacyDrawing() {
 		}
 
-		public CT_legacyDrawing(XmlReader reader, XlsxBase parent) {
-			SetParent(parent, null);
-			GetElementData(reader);
-		}
-
-		// XML読み込みリーダーによるプロパティのセット
-		internal override bool GetElementData(XmlReader reader) {
-			SetOriginalNodeName(reader);
-			if (reader.HasAttributes) {
-				int attrCount = reader.AttributeCount;
-				for (int i = 0; i < attrCount; i++) {
-					reader.MoveToAttribute(i);
-					switch (reader.Name) {
-					case "r:id":
-						GET_ELEMNTDATA_MACRO_ATTRIBUTES(ref this.r_id, reader);
-						break;
-					default:
-						LearnAttribute(reader.Name, reader.Value);
-						break;
-					}
-				}
-				reader.MoveToElement();
-			}
-			if (reader.IsEmptyElement) {
-				return true;
-			}
-			while (reader.Read()) {
-				if (reader.NodeType == XmlNodeType.EndElement) {
-					break;
-				}
-				if (reader.NodeType == XmlNodeType.Element) {
-					AppendDefaultNodeList(reader);
-				}
-			}
-			return true;
+		public CT_legacyDrawing(XmlReader reader, XlsxBase parent) : base(reader, parent) {
 		}
 	}
 
