@@ -356,9 +356,18 @@ namespace JalvoRia.ExcelCreator
             set { if (IsXls) XlsCall.ChangeRefSheetAddress = value; else XlsxCall.ChangeRefSheetAddress = value; }
         }
 
+        /// <summary>
+        /// Creator hands the mode on after every open or create and reads ErrorNo after it, so the
+        /// error of an open that failed stays (the engine finds no book and would record NotOpen).
+        /// </summary>
         public bool ChangeNameAddressMode
         {
-            set { if (IsXls) XlsCall.ChangeNameAddressMode = value; else XlsxCall.ChangeNameAddressMode = value; }
+            set
+            {
+                ErrorNo error = ErrorNo;
+                if (IsXls) { xlsCore.ChangeNameAddressMode = value; xlsCore.SetError(error); }
+                else { xlsxCore.ChangeNameAddressMode = value; xlsxCore.SetError(error); }
+            }
         }
 
         public StreamMode StreamMode

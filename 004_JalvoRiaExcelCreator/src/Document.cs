@@ -679,9 +679,11 @@ namespace JalvoRia.ExcelCreator
                         copy.icvRight = right.icvRight;
                     }
                 }
-                if (conditional != null && conditional.fls > 0)
+                // A dxf fill with no pattern type (fls -1, its colour in icvBack) is a solid fill in
+                // that colour; -1 with icvBack 0 is a rule without a fill.
+                if (conditional != null && (conditional.fls > 0 || (conditional.fls < 0 && conditional.icvBack != 0)))
                 {
-                    copy.fls = conditional.fls;
+                    copy.fls = conditional.fls > 0 ? conditional.fls : (short)1;
                     copy.icvFore = conditional.icvFore;
                     copy.icvBack = conditional.icvBack;
                 }

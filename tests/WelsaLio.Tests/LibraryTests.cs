@@ -123,6 +123,35 @@ namespace WelsaLio.Tests
             }
         }
 
+        /// <summary>An open or create that fails reports its own error (not NotOpen from the name-address mode handed on after it), for xlsx and xls;
+        /// a successful open still passes the mode to the engine.</summary>
+        [Fact]
+        public void FailedOpenOrCreateReportsItsOwnError()
+        {
+            string missing = TempXlsx(), output = TempXlsx();
+            using (var creator = new Creator())
+            {
+                var raised = new System.Collections.Generic.List<ErrorNo>();
+                creator.Error += (s, e) => raised.Add(e.ErrorNo);
+                creator.ChangeNameAddressMode = true;
+                Assert.Equal(-1, creator.OpenBook(output, missing));
+                Assert.Equal(ErrorNo.FILE_OPEN_ERR, creator.ErrorNo);
+                Assert.Equal(Resources.CannotOpen, creator.ErrorMessage);
+                Assert.Equal(-1, creator.OpenBook(Path.ChangeExtension(output, ".xls"), Path.ChangeExtension(missing, ".xls")));
+                Assert.Equal(ErrorNo.FILE_OPEN_ERR, creator.ErrorNo);
+                Assert.Equal(-1, creator.CreateBook("", 1, xlsxVersion.ver2016));
+                Assert.Equal(ErrorNo.InvalidFileName, creator.ErrorNo);
+                Assert.DoesNotContain(ErrorNo.NotOpen, raised);
+                try
+                {
+                    Assert.Equal(0, creator.CreateBook(output, 1, xlsxVersion.ver2016));
+                    Assert.True(creator.XlsxCore.ChangeNameAddressMode);
+                    creator.CloseBook(false);
+                }
+                finally { File.Delete(output); }
+            }
+        }
+
         /// <summary>The program's cell writes: one shared string per text, one custom number format and one xf per format, built-in codes by id.</summary>
         [Fact]
         public void EqualStringsAndFormatsAreStoredOnce()
@@ -301,6 +330,60 @@ namespace WelsaLio.Tests
                 }
             }
             finally { File.Delete(template); }
+        }
+
+        /// <summary>GetHyperlink, GetDataValidation and GetConditionalFormatting give null for an index with no entry,
+        /// past the last on a template's sheet and 0 on a sheet with none (they threw ArgumentOutOfRange and NullReference).</summary>
+        [Fact]
+        public void GettersGiveNullForAnIndexWithNoEntry()
+        {
+            string sheet = "<worksheet xmlns=\"" + S.NamespaceName + "\" xmlns:r=\"" + R + "\"><sheetData><row r=\"2\"><c r=\"B2\"><v>5</v></c></row></sheetData>" +
+                "<conditionalFormatting sqref=\"B2\"><cfRule type=\"cellIs\" priority=\"1\" operator=\"greaterThan\"><formula>4</formula></cfRule></conditionalFormatting>" +
+                "<dataValidations count=\"1\"><dataValidation type=\"whole\" operator=\"between\" sqref=\"B2\"><formula1>1</formula1><formula2>10</formula2></dataValidation></dataValidations>" +
+                "<hyperlinks><hyperlink ref=\"B2\" r:id=\"rId1\"/></hyperlinks></worksheet>";
+            string template = Template(sheet, ("xl/worksheets/_rels/sheet1.xml.rels", Rels("hyperlink", "http://example.com/")));
+            string output = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    Assert.Equal(0, creator.ReadBook(template));
+                    Assert.Equal("http://example.com/", creator.GetHyperlink(0).hyperlink);
+                    Assert.NotNull(creator.GetDataValidation(0));
+                    Assert.NotNull(creator.GetConditionalFormatting(0));
+                    Assert.Null(creator.GetHyperlink(9));
+                    Assert.Null(creator.GetDataValidation(1));
+                    Assert.Null(creator.GetConditionalFormatting(1));
+                    creator.CloseBook(false);
+
+                    Assert.Equal(0, creator.CreateBook(output, 1, xlsxVersion.ver2016));
+                    Assert.Null(creator.GetHyperlink(0));
+                    Assert.Null(creator.GetDataValidation(0));
+                    Assert.Null(creator.GetConditionalFormatting(0));
+                    creator.CloseBook(false);
+                }
+            }
+            finally { File.Delete(template); File.Delete(output); }
+        }
+
+        /// <summary>PrintTitle writes its columns and rows absolute ($A:$A,$1:$2): LibreOffice drops repeated columns written without $.</summary>
+        [Fact]
+        public void PrintTitleWritesAbsoluteColumnsAndRows()
+        {
+            string path = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    creator.CreateBook(path, 1, xlsxVersion.ver2016);
+                    creator.PrintTitle(0, 1, 0, 0);
+                    Assert.Equal(ErrorNo.NO_ERROR, creator.ErrorNo);
+                    creator.CloseBook(true);
+                }
+                var name = Part(path, "xl/workbook.xml").Descendants(S + "definedName").Single(n => (string)n.Attribute("name") == "_xlnm.Print_Titles");
+                Assert.Equal("Sheet1!$A:$A,Sheet1!$1:$2", name.Value);
+            }
+            finally { File.Delete(path); }
         }
 
         /// <summary>Size with only some settings passes -2 for the others, which stay as they are (they gave an error and no paper).</summary>

@@ -23,7 +23,8 @@ namespace JalvoRia.Xlsx
 
         internal CT_hyperlink GetHyperlink(int index)
         {
-            return (CT_hyperlink)worksheet.hyperlinks.mainNodeList[index];
+            // An index with no entry gives null, as GetChartValue does.
+            return (index < 0 || index >= GetHyperlinkCount()) ? null : (CT_hyperlink)worksheet.hyperlinks.mainNodeList[index];
         }
 
         internal int GetDataValidationCount()
@@ -33,7 +34,7 @@ namespace JalvoRia.Xlsx
 
         internal CT_dataValidation GetDataValidation(int index)
         {
-            return (CT_dataValidation)worksheet.dataValidations.mainNodeList[index];
+            return (index < 0 || index >= GetDataValidationCount()) ? null : (CT_dataValidation)worksheet.dataValidations.mainNodeList[index];
         }
 
         //------------------------------------------
@@ -64,7 +65,8 @@ namespace JalvoRia.Xlsx
 
         internal CT_conditionalFormatting GetConditionalFormatting(int index)
         {
-            return GetConditionalFormattingList()[index];
+            List<CT_conditionalFormatting> list = GetConditionalFormattingList();
+            return (index < 0 || index >= list.Count) ? null : list[index];
         }
 
         internal int GetExtConditionalFormattingCount()

@@ -962,9 +962,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 if(sx > ex){
                     int wk = ex; ex = sx; sx = wk;
                 }
-                // Columns are written without $, rows with $. For example, sy 0 and ey 1 give
-                // "!$1:$2" after the sheet name.
-                area.Append(string.Format("{0}!{1}:{2}", sheetName, SHARED.GetColumnStr(sx, false), SHARED.GetColumnStr(ex, false)));
+                // Columns and rows are written with $. For example, sx 0 and ex 0 give "!$A:$A"
+                // after the sheet name, sy 0 and ey 1 give "!$1:$2".
+                area.Append(string.Format("{0}!{1}:{2}", sheetName, SHARED.GetColumnStr(sx, true), SHARED.GetColumnStr(ex, true)));
             }
             // 行指定
             if((sy >= 0) && (ey >= 0)){
