@@ -25,7 +25,7 @@ namespace WelsaLio.Tests
             "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + R + "/" + type + "\" Target=\"" + target + "\"/></Relationships>";
 
         /// <summary>A one-sheet template (XlsxModelTests.MakeBook) with more parts, or parts replaced; text parts are UTF-8.</summary>
-        static string Template(string sheetXml, params (string name, object data)[] parts)
+        internal static string Template(string sheetXml, params (string name, object data)[] parts)
         {
             string path = TempXlsx();
             using (var ms = new MemoryStream())

@@ -307,24 +307,14 @@ namespace WelsaLio.Tests
         public void ConditionalFillWithoutPatternTypeIsDrawnSolid()
         {
             const string Main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
-            string template = TempPath(".xlsx"), xlsx = TempPath(".xlsx"), pdf = TempPath(".pdf");
+            string template = LibraryTests.Template("<worksheet xmlns=\"" + Main + "\"><sheetData><row r=\"2\"><c r=\"B2\"><v>5</v></c></row></sheetData>" +
+                "<conditionalFormatting sqref=\"B2\"><cfRule type=\"cellIs\" dxfId=\"0\" priority=\"1\" operator=\"greaterThan\"><formula>4</formula></cfRule></conditionalFormatting></worksheet>",
+                ("xl/styles.xml", "<styleSheet xmlns=\"" + Main + "\"><fonts count=\"1\"><font><sz val=\"11\"/><name val=\"Calibri\"/></font></fonts><fills count=\"2\"><fill><patternFill patternType=\"none\"/></fill><fill><patternFill patternType=\"gray125\"/></fill></fills>" +
+                    "<borders count=\"1\"><border><left/><right/><top/><bottom/><diagonal/></border></borders><cellStyleXfs count=\"1\"><xf numFmtId=\"0\" fontId=\"0\" fillId=\"0\" borderId=\"0\"/></cellStyleXfs><cellXfs count=\"1\"><xf numFmtId=\"0\" fontId=\"0\" fillId=\"0\" borderId=\"0\" xfId=\"0\"/></cellXfs>" +
+                    "<dxfs count=\"1\"><dxf><fill><patternFill><bgColor rgb=\"FFFF0000\"/></patternFill></fill></dxf></dxfs></styleSheet>"));
+            string xlsx = TempPath(".xlsx"), pdf = TempPath(".pdf");
             try
             {
-                using (var ms = new MemoryStream())
-                {
-                    byte[] book = XlsxModelTests.MakeBook("<worksheet xmlns=\"" + Main + "\"><sheetData><row r=\"2\"><c r=\"B2\"><v>5</v></c></row></sheetData>" +
-                        "<conditionalFormatting sqref=\"B2\"><cfRule type=\"cellIs\" dxfId=\"0\" priority=\"1\" operator=\"greaterThan\"><formula>4</formula></cfRule></conditionalFormatting></worksheet>");
-                    ms.Write(book, 0, book.Length);
-                    using (var z = new ZipArchive(ms, ZipArchiveMode.Update, true))
-                    using (var w = new StreamWriter(z.GetEntry("xl/styles.xml").Open()))
-                    {
-                        w.BaseStream.SetLength(0);
-                        w.Write("<styleSheet xmlns=\"" + Main + "\"><fonts count=\"1\"><font><sz val=\"11\"/><name val=\"Calibri\"/></font></fonts><fills count=\"2\"><fill><patternFill patternType=\"none\"/></fill><fill><patternFill patternType=\"gray125\"/></fill></fills>" +
-                            "<borders count=\"1\"><border><left/><right/><top/><bottom/><diagonal/></border></borders><cellStyleXfs count=\"1\"><xf numFmtId=\"0\" fontId=\"0\" fillId=\"0\" borderId=\"0\"/></cellStyleXfs><cellXfs count=\"1\"><xf numFmtId=\"0\" fontId=\"0\" fillId=\"0\" borderId=\"0\" xfId=\"0\"/></cellXfs>" +
-                            "<dxfs count=\"1\"><dxf><fill><patternFill><bgColor rgb=\"FFFF0000\"/></patternFill></fill></dxf></dxfs></styleSheet>");
-                    }
-                    File.WriteAllBytes(template, ms.ToArray());
-                }
                 using (var creator = new Creator())
                 {
                     creator.ApplyConditionalFormat = true;
