@@ -143,13 +143,13 @@ namespace JalvoRia.Drawing
         }
 
         /// <summary>
-        /// Each read creates a new wrapper around the family of the wrapped font.
+        /// Each read creates a new wrapper around a separate instance of the wrapped font's family.
         /// </summary>
         public FontFamily FontFamily
         {
             get
             {
-                return( new FontFamily( source.FontFamily ) );
+                return( new FontFamily( new System.Drawing.FontFamily( source.FontFamily.Name ) ) );
             }
         }
 
