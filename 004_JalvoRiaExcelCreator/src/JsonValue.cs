@@ -49,7 +49,7 @@ namespace JalvoRia.ExcelCreator
 				maxSize.Y = cellValue.Count;
 				// The width comes from the first row only, so every row is expected to have at
 				// least that many cells.
-				maxSize.X = cellValue[0].Count;
+				maxSize.X = (cellValue.Count > 0) ? cellValue[0].Count : 0;
 
 				for ( int row = 0 ; row < maxSize.Y ; row++ )
 				{
@@ -110,7 +110,7 @@ namespace JalvoRia.ExcelCreator
 					||(c>=0xFF10 && c<=0xFF19) /* ０～９ */
 					||c==0xFF0B  /* ＋ */
 					||c==0xFF0D ) ) {	/* － */
-					chars[charindex++]=c;
+					chars[charindex++]=(c>=0xFF01) ? (char)(c-0xFEE0) : c;
 						
 				}
 				else if(c=='.' || c=='．'){
@@ -144,7 +144,7 @@ namespace JalvoRia.ExcelCreator
 					||c==0xFF0E  /* ． */
 					||c==0xFF45  /* ｅ */
 					||c==0xFF25) ) {	/* Ｅ */
-					chars[charindex++]=c;
+					chars[charindex++]=(c>=0xFF01) ? (char)(c-0xFEE0) : c;
 					
 				}
 			}
