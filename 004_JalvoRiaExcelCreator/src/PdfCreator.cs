@@ -323,6 +323,7 @@ namespace JalvoRia.ExcelCreator
                 DeleteWorkFile();
                 excelFileName = value;
                 SetFileType();
+                isSetViewData = false;
             }
         }
 
