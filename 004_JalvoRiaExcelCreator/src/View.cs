@@ -484,7 +484,7 @@ public class View
 
         int i;
         int maxPageCount = 0;
-        for (i = 0; i < fileCount; ++i)
+        for (i = 0; i < fileCount && i < 1; ++i)
         {
             ViewData viewData = (ViewData)document.ViewData[page];
             if ((i == 0) || !(viewData.dataCount == 0 && viewData.shapeCount == 0) || viewData.isVisible)
@@ -496,7 +496,7 @@ public class View
         int pdfPage = 1;
 
         bool stop = false;
-        for (i = 0; i < fileCount; ++i)
+        for (i = 0; i < fileCount && i < 1; ++i)
         {
             pdfPage = SavePage((Graphics)displayMetafileGraphics, pdfDocument, page, pdfPage, maxPageCount, pdfWriter, ref stop);
             if (stop)
