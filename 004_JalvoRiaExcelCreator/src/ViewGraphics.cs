@@ -48,6 +48,7 @@ namespace JalvoRia.ExcelCreator
         private PDF.Document document;
         private JalvoRia.PDF.Objects.ImageObject.ImageType imageType;
         RectangleF rcBounds = new RectangleF(0, 0, 0, 0);
+        bool hasBounds = false;
         bool disableTransParent = false;
         private System.Drawing.Point offset;
         JalvoRia.Drawing.StringFormat stringFormat = new JalvoRia.Drawing.StringFormat(JalvoRia.Drawing.StringFormatFlags.MeasureTrailingSpaces);
@@ -610,11 +611,16 @@ namespace JalvoRia.ExcelCreator
                 case GraphicsMode.Calc:
                     {
                         // The same clipping applies here as in the overload without a format. The
-                        // format's alignment only affects the measured box through the
-                        // far-alignment sign flip.
+                        // format's alignment only affects the measured box through far alignment,
+                        // which places it against the right edge of the layout rectangle.
                         RectangleF textRect = GetTextArea(s, font._base, format);
                         textRect.X += rect.X;
                         textRect.Y += rect.Y;
+                        if (textRect.Width < 0)
+                        {
+                            textRect.X += rect.Width + textRect.Width;
+                            textRect.Width = -textRect.Width;
+                        }
                         if (!textRect.IntersectsWith(rect))
                         {
                             return;
@@ -1247,9 +1253,10 @@ namespace JalvoRia.ExcelCreator
             drawRect.Intersect(clipRect);
             // The first box is assigned directly because Union with an empty rectangle at the
             // origin would stretch the bounds to include (0,0).
-            if (rcBounds.IsEmpty)
+            if (!hasBounds)
             {
                 rcBounds = drawRect;
+                hasBounds = true;
             }
             else
             {
