@@ -35,9 +35,9 @@ namespace JalvoRia.Xls
 
         internal override byte[] GetBytes()
         {
-            // Size is the 15-byte fixed part plus the optional extra and name bytes; note etcs is
-            // also written, so the fixed part already leaves one byte unwritten at the end.
-            int size = 15 + (etcs != null ? etcs.Length : 0) + (rgch != null ? rgch.Length : 0);
+            // Size is the 10-byte fixed part plus the optional extra and name bytes, matching
+            // exactly what is written below.
+            int size = 10 + (etcs != null ? etcs.Length : 0) + (rgch != null ? rgch.Length : 0);
             using (var byteStream
                 = new MemoryStream(new byte[size], 0, size, true, true))
             {
