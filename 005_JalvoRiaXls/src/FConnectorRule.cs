@@ -70,12 +70,14 @@ namespace JalvoRia.Xls
             return SetBytes(bytes, 0);
         }
         /// <summary>
-        /// Unlike the other records, this does not store data or index, so Update has nothing to
-        /// write to unless they are set elsewhere.
+        /// Like the other records, this stores data and index, so Update can write back to the
+        /// source buffer.
         /// </summary>
         internal override bool SetBytes(byte[] bytes, int index)
         {
             if (bytes == null) return false;
+            data = bytes;
+            this.index = index;
             try
             {
                 ruid = XlsBitConverter.ToUInt32(bytes, index);
