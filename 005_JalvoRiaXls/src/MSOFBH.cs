@@ -51,9 +51,9 @@ namespace JalvoRia.Xls
 
 					if (this.data != null)
 					{
-						// data holds a whole record, header included, so its first eight bytes are
-						// skipped and replaced by the header just written.
-						stm.Write(this.data, RECORD_SIZE, this.data.Length - RECORD_SIZE);
+						// data holds the buffer the record was read from, header included, so the
+						// eight header bytes at the saved index are skipped and replaced by the header just written.
+						stm.Write(this.data, this.index + RECORD_SIZE, (int)this.cbLength);
 					}
 
 					return stm.ToArray();
