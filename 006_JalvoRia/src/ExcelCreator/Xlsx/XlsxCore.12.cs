@@ -167,6 +167,11 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 }
                 catch (NotSupportedException)
                 {
+                    if (!string.IsNullOrEmpty(bookInfo.embedName))
+                    {
+                        File.Delete(bookInfo.embedName);
+                    }
+                    SetError(ErrorNo.WriteFile_005);
                     TermBookInfo(bookInfo);
                     Initialize(false);
                     return;
