@@ -868,6 +868,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				}
 				if(errorCode != ErrorNo.None) break;
 			}
+
+			SetError(errorCode);
 		}
 
 		public int DataType {
