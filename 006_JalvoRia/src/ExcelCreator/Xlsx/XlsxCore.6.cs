@@ -741,6 +741,11 @@ public partial class XlsxCore {
 			return;
 		}
 
+		if (xlsxBookInfo.xlsxSheetData == null) {
+			SetError(ErrorNo.NoSheet);
+			return;
+		}
+
 		string _cellString = cellString;
 		string cellString2 = null;
 		string varString = null;
