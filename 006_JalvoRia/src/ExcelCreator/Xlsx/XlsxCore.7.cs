@@ -369,7 +369,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 //■面のスタイル
                 shapeData.isNoFill = value.isNoFill;
                 shapeData.isHalfCls = (value.solidFill.schemeClr_alpha_val != 0) ? true : false;
-                shapeData.isHalfCls = (value.solidFill.srgbClr_alpha_val != 0) ? true : false;
+                shapeData.isHalfCls = shapeData.isHalfCls || (value.solidFill.srgbClr_alpha_val != 0);
 
                 // Fill colour follows the same precedence as the line colour: theme index, then
                 // explicit RGB, then the style's fill reference.
