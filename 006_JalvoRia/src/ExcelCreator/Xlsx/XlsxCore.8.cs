@@ -184,9 +184,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
             textProperties.fill = new JalvoRia.Charting.Properties.Fill();
 
-            // txPr.p.pPr.defRPr is read here without null checks, although the font section below
-            // does check pPr and defRPr for null.
-            if (GetChartSolidColor(txPr.p.pPr.defRPr, ref color))
+            // A missing pPr or defRPr leaves the fill transparent, as the font section below also
+            // checks pPr and defRPr for null.
+            if (txPr.p.pPr != null && GetChartSolidColor(txPr.p.pPr.defRPr, ref color))
             {
                 textProperties.fill.color = color;
             }
@@ -197,7 +197,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
             // Unlike GetChartProperties, the text line has no default width and no default line
             // ends. headEnd and tailEnd stay null unless they are present in the element.
-            if (txPr.p.pPr.defRPr.ln != null)
+            if (txPr.p.pPr != null && txPr.p.pPr.defRPr != null && txPr.p.pPr.defRPr.ln != null)
             {
 
                 textProperties.line = new JalvoRia.Charting.Properties.Line();
@@ -761,9 +761,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
                 if (axisValue.title != null)
                 {
-                    // title.tx.rich is read without null checks. The text runs are joined in
-                    // order, and if no run has text, the fixed label below is used.
-                    if (axisValue.title.tx.rich.p != null && axisValue.title.tx.rich.p.mainNodeList.Count > 0)
+                    // The text runs are joined in order, and if there is no rich text or no run
+                    // has text, the fixed label below is used.
+                    if (axisValue.title.tx != null && axisValue.title.tx.rich != null && axisValue.title.tx.rich.p != null && axisValue.title.tx.rich.p.mainNodeList.Count > 0)
                     {
                         foreach (CT_CHART_r r in axisValue.title.tx.rich.p.mainNodeList)
                         {
@@ -878,7 +878,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
                 if (axisValue.title != null)
                 {
-                    if (axisValue.title.tx.rich.p != null && axisValue.title.tx.rich.p.mainNodeList.Count > 0)
+                    if (axisValue.title.tx != null && axisValue.title.tx.rich != null && axisValue.title.tx.rich.p != null && axisValue.title.tx.rich.p.mainNodeList.Count > 0)
                     {
                         foreach (CT_CHART_r r in axisValue.title.tx.rich.p.mainNodeList)
                         {
