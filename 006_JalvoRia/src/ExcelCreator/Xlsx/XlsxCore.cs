@@ -496,6 +496,12 @@ namespace JalvoRia.ExcelCreator.Xlsx
                     return;
                 }
 
+                if (xlsxBookInfo.xlsxSheetData == null)
+                {
+                    this.SetError(ErrorNo.NotOpen);
+                    return;
+                }
+
                 xlsxBookInfo.xlsxSheetData.SetChangeRefSheetFlg(value);
             }
         }
@@ -1407,9 +1413,42 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 // 取得セルを特定する
                 string s = this.cellString;
                 string? nextCell = null;
-                string? varName = null;
+                string varName = "";
                 // Reads only the top-left cell of the first parsed area.
                 Rectangle rectCell = this.CellToPosition(xlsxBookInfo.xlsxBookData, s, ref nextCell, ref varName);
+                if (!string.IsNullOrEmpty(varName))
+                {
+                    if (this.streamMode == StreamMode.DataSet)
+                    {
+                        this.SetError(ErrorNo.NotPorscenium);
+                        return str;
+                    }
+                    int varNameIndexStart = -1;
+                    int varNameIndexEnd = -1;
+                    bool result = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(varName, ref varNameIndexStart, ref varNameIndexEnd);
+                    if (result)
+                    {
+                        var varNameData = xlsxBookInfo.xlsxSheetData.GetVarNameDef(varNameIndexStart);
+                        if (varNameData.txtBoxId == 0 && varNameData.txBody == null)
+                        {
+                            rectCell.X += varNameData.sx;
+                            rectCell.Y += varNameData.sy;
+                        }
+                    }
+                    if (!result || varNameIndexEnd == 0)
+                    {
+                        //---エラーチェック
+                        this.SetError(ErrorNo.NotFoundVarName);
+                        return str;
+                    }
+                }
+                //---エラーチェック
+                if (rectCell.X == -1 || rectCell.Y == -1 ||
+                    rectCell.X > XlsxCore._MAX_COLUMN || rectCell.Y > XlsxCore._MAX_ROW)
+                {
+                    this.SetError(ErrorNo.CellParsingFail);
+                    return str;
+                }
 
                 // セルの値を取得
                 var sheetDatas = this.xlsxBookInfo.xlsxSheetData.worksheet.sheetData;
