@@ -741,7 +741,7 @@ namespace JalvoRia.Xlsx {
 						if ( XlsxBaseAttr.IsValid( row.ht ) ) {
 								// If ht does not parse, rowHeight becomes 0 and the call still
 								// returns true.
-								double.TryParse( row.ht.value, out rowHeight );
+								double.TryParse( row.ht.value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out rowHeight );
 								return true;
 						}
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using JalvoRia.Xlsx;
 using System.Text;
+using System.Globalization;
 
 namespace JalvoRia.ExcelCreator.Xlsx
 {
@@ -91,7 +92,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
             drawValueW.ln.isNoFill = drawValue.islnNoFill;
             // shape position
-            if (!this.SetShapePosition(xlsxBookInfo.xlsxSheetData, ref drawValueW, r, sxOffset, syOffset, exOffset, eyOffset, width, height))
+            if (!this.SetShapePosition(sheetData, ref drawValueW, r, sxOffset, syOffset, exOffset, eyOffset, width, height))
             {
 		        this.SetError(ErrorNo.ANCHOR_PARAM_ERROR);
 		        return;
@@ -1018,7 +1019,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                         }
                         else
                         {
-                            rowHeight[rw.ry] = (int)( Double.Parse( rw.ht.value) * 100.0d);
+                            rowHeight[rw.ry] = (int)( Double.Parse( rw.ht.value, CultureInfo.InvariantCulture) * 100.0d);
                         }
                     }
                 }
