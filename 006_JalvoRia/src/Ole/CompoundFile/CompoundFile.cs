@@ -497,14 +497,14 @@ namespace JalvoRia.Ole.CompoundFile
                 directoryEntry.UserDefinedData = null;
             }
 
+            parentElement.Child.Delete(directoryEntry);
+
             // The entry slot becomes Unknown, which CreateElement treats as free for reuse.
             directoryEntry.DirectoryEntryName = "";
             directoryEntry.ObjectType = ObjectType.Unknown;
             directoryEntry.LeftSiblingId = 0xFFFFFFFF;
             directoryEntry.RightSiblingId = 0xFFFFFFFF;
             directoryEntry.ChildId = 0xFFFFFFFF;
-
-            parentElement.Child.Delete(directoryEntry);
 
             if (parentElement.Child.Count != 0)
             {
@@ -718,6 +718,11 @@ namespace JalvoRia.Ole.CompoundFile
             // and 100 bytes in 64-byte mini sectors gives 2.
             var sectorCount = CalculateSectorCount((long)writeElement.StreamSize, isNextMiniSector);
 
+            if (sectorCount == 0)
+            {
+                return;
+            }
+
             if (writeElement.UserDefinedData == null)
             {
                 writeElement.UserDefinedData = AllocateSectorChain<UserDefinedData, UserDefinedDataSector>(
@@ -892,7 +897,7 @@ namespace JalvoRia.Ole.CompoundFile
                         uint readLength;
                         Read(sourceElement, bytes, (uint)bytes.Length, out readLength);
                         uint writeLength;
-                        Write(destinationElement, bytes, (uint)bytes.Length, out writeLength);
+                        Write(destinationElement, bytes, readLength, out writeLength);
                     }
 
                     break;
