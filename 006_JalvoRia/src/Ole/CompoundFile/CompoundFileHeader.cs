@@ -179,7 +179,7 @@ namespace JalvoRia.Ole.CompoundFile
 
         public override void SetBytes(byte[] bytes, int index, int length)
         {
-            int position = 0;
+            int position = index;
 
             Array.Copy(bytes, position, headerSignature, 0, headerSignature.Length);
             position += headerSignature.Length;

@@ -67,7 +67,7 @@ namespace JalvoRia.Ole.CompoundFile
 
         public override void SetBytes(byte[] bytes, int index, int length)
         {
-            int position = 0;
+            int position = index;
 
             fatSectorLocation = new uint[ArrayEntryCount - 1];
             for (int i = 0; i < fatSectorLocation.Length; i++)

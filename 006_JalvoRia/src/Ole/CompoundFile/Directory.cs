@@ -61,7 +61,7 @@ namespace JalvoRia.Ole.CompoundFile
             for (int i = 0; i < directoryEntries.Length; i++)
             {
                 directoryEntries[i] = new DirectoryEntry();
-                directoryEntries[i].SetBytes(bytes, i * ArrayEntryLength, ArrayEntryLength);
+                directoryEntries[i].SetBytes(bytes, index + i * ArrayEntryLength, ArrayEntryLength);
             }                
         }
 

@@ -80,7 +80,7 @@ namespace JalvoRia.Ole.CompoundFile
             nextSectorInChain = new uint[ArrayEntryCount];
 
             for (int i = 0; i < nextSectorInChain.Length; i++)
-                nextSectorInChain[i] = BitConverter.ToUInt32(bytes, i * ArrayEntryLength);
+                nextSectorInChain[i] = BitConverter.ToUInt32(bytes, index + i * ArrayEntryLength);
         }
 
         internal override void Initialize()
