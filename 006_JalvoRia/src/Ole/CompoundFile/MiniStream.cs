@@ -43,7 +43,7 @@ namespace JalvoRia.Ole.CompoundFile
         {
             sectors = new List<byte[]>();
 
-            for (int i = index; i < length; i += ArrayEntryLength)
+            for (int i = index; i < index + length; i += ArrayEntryLength)
             {
                 var sector = new byte[ArrayEntryLength];
                 Array.Copy(bytes, i, sector, 0, ArrayEntryLength);
