@@ -471,7 +471,7 @@ namespace JalvoRia.Ole
 
 			// Passing the array keeps the buffer at a fixed size: writing beyond cbSize throws,
 			// and WriteStream then returns 0.
-			memoryStream = new MemoryStream(pv,true);
+			memoryStream = new MemoryStream(pv, 0, pv.Length, true, true);
 
 			this.isIrregularSeek = false;
 
