@@ -57,10 +57,9 @@ namespace JalvoRia.Xlsx
                 }
             }
 
-            // The ranges are split on commas here, unlike the base conditionalFormatting element,
-            // which splits on spaces. If no xm:sqref child was read, sqref is null and this line
-            // throws.
-            string[] cfAdrs = sqref.nodeValue.Split(new char[] { ',' });
+            // The ranges are split on spaces here, like the base conditionalFormatting element.
+            // If no xm:sqref child was read, sqref is null and this line throws.
+            string[] cfAdrs = sqref.nodeValue.Split(new char[] { ' ' });
             for (int i = 0; i < cfAdrs.Length; i++)
             {
                 cfAreas.Add(new CellPosition(cfAdrs[i]));
@@ -90,7 +89,7 @@ namespace JalvoRia.Xlsx
 
             // cfAreas is rebuilt from the copied sqref text rather than shared, so later edits to
             // the clone leave the source's areas unchanged.
-            string[] cfAdrs = node.sqref.nodeValue.Split(new char[] { ',' });
+            string[] cfAdrs = node.sqref.nodeValue.Split(new char[] { ' ' });
             for (int i = 0; i < cfAdrs.Length; i++)
             {
                 node.cfAreas.Add(new CellPosition(cfAdrs[i]));
@@ -301,7 +300,7 @@ namespace JalvoRia.Xlsx
             else
             {
                 // For a partial clip, areas outside the clip range are dropped and the rest are
-                // trimmed to its bounds. No offset is applied here, unlike the base element.
+                // trimmed to its bounds, then moved by the offset as in the base element.
                 List<CellPosition> cfAreasTemp = new List<CellPosition>();
                 foreach (CellPosition cfArea in cfAreas)
                 {
@@ -311,7 +310,7 @@ namespace JalvoRia.Xlsx
                         int newsy = clipSy < cfArea.sy ? cfArea.sy : clipSy;
                         int newex = clipEx > cfArea.ex ? cfArea.ex : clipEx;
                         int newey = clipEy > cfArea.ey ? cfArea.ey : clipEy;
-                        cfAreasTemp.Add(new CellPosition(newsx, newsy, newex, newey));
+                        cfAreasTemp.Add(new CellPosition(newsx + offsetX, newsy + offsetY, newex + offsetX, newey + offsetY));
                     }
                 }
                 cfAreas.Clear();
@@ -363,6 +362,7 @@ namespace JalvoRia.Xlsx
                     else if (cfArea.sx > cfArea.ex + offsetX)
                     {
                         cfAreas.RemoveAt(i);
+                        continue;
                     }
                     // cfAreaの右下のみオフセット
                     else
@@ -372,8 +372,8 @@ namespace JalvoRia.Xlsx
                 }
                 #endregion
                 #region 行の移動
-                // cfArea still holds the value from before the column step. If both offsets are
-                // nonzero, this assignment replaces the column result.
+                // cfArea is reloaded so the row step builds on the column result.
+                cfArea = cfAreas[i];
                 if (offsetY != 0 && basey <= cfArea.ey)
                 {
                     // cfAreaの左上からのオフセット
@@ -384,8 +384,7 @@ namespace JalvoRia.Xlsx
                     // cfAreaの左上にオフセット
                     else if (cfArea.sy > cfArea.ey + offsetY)
                     {
-                        // After a removal in the column step, this RemoveAt(i) can remove a
-                        // different element or go past the end of the list.
+                        // An area removed in the column step never reaches this point.
                         cfAreas.RemoveAt(i);
                     }
                     // cfAreaの右下のみオフセット
@@ -403,7 +402,7 @@ namespace JalvoRia.Xlsx
         }
 
         /// <summary>
-        /// Writes cfAreas back to sqref, joined by commas. An empty list gives an empty string.
+        /// Writes cfAreas back to sqref, joined by spaces. An empty list gives an empty string.
         /// </summary>
         private void ModifySqref()
         {
@@ -411,7 +410,7 @@ namespace JalvoRia.Xlsx
             for (int i = 0; i < cfAreas.Count; i++)
             {
                 if (i != cfAreas.Count - 1)
-                    cfSqrefBuilder.Append(cfAreas[i].CellString + ",");
+                    cfSqrefBuilder.Append(cfAreas[i].CellString + " ");
                 else
                     cfSqrefBuilder.Append(cfAreas[i].CellString);
             }
