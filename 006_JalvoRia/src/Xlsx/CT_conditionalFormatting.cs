@@ -410,16 +410,16 @@ namespace JalvoRia.Xlsx
                     // cfAreaの左上にオフセット
                     else if (cfArea.sx > cfArea.ex + offsetX)
                     {
-                        // Removing here and then continuing into the row step can act on the wrong
-                        // index. If both offsets are nonzero, the row result overwrites the column
-                        // result.
+                        // A removed area takes no part in the row step.
                         cfAreas.RemoveAt(i);
+                        continue;
                     }
                     // cfAreaの右下のみオフセット
                     else
                     {
                         cfAreas[i] = new CellPosition(cfArea.sx, cfArea.sy, cfArea.ex + offsetX, cfArea.ey);
                     }
+                    cfArea = cfAreas[i];
                 }
                 #endregion
                 #region 行の移動
