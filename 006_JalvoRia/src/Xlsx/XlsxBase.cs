@@ -64,7 +64,7 @@ namespace JalvoRia.Xlsx
             {
                 chartStyle.SetElementData(entry, xml, namespaceURI);
             }
-            return false;
+            return true;
         }
     }
 

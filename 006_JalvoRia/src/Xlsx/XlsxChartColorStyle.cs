@@ -106,8 +106,8 @@ namespace JalvoRia.Xlsx
 				this.colorStyle.SetElementData(entry, xml, namespaceURI);
 			}
 
-			// Always returns false, even after a save, so the result does not signal success.
-			return false;
+			// Returns true once the save step has completed.
+			return true;
 		}
 
 		#endregion
