@@ -4,6 +4,7 @@ namespace JalvoRia.Xlsx
 	using System.IO;
 	using System.Collections.Generic;
 	using System.Xml;
+	using System.Text.RegularExpressions;
 	using JalvoRia.Drawing;
 	using JalvoRia.Charting;
 	using JalvoRia.Charting.Properties;
@@ -140,9 +141,8 @@ namespace JalvoRia.Xlsx
 				this.xlsxChartStyle.SetElementData(this.xlsxChartStyle.xmlsEntry, this.xlsxChartStyle.xmlsEntry.xlsxXml, this.xlsxChartStyle.xmlsEntry.xlsxXml.namespaceURI);
 			}
 
-			// Always returns false, whatever was saved; callers cannot use the result to detect
-			// success.
-			return false;
+			// Returns true once the parts held by this chart have been written.
+			return true;
 		}
 
 		/// <summary>
@@ -478,7 +478,7 @@ namespace JalvoRia.Xlsx
 						break;
 					case ChangeRefMode.SheetName:
 						// シート名の変更
-						s = this.ChangeSheetNameString(s, newSheetName, oldSheetName);
+						s = ChangeSheetNameString(s, newSheetName, oldSheetName);
 						break;
 				}
 
@@ -545,12 +545,12 @@ namespace JalvoRia.Xlsx
 		/// <param name="newSheetName">移動先のシート名</param>
 		/// <param name="oldSheetName">移動元のシート名</param>
 		/// <returns>変更を行った文字列</returns>
-		internal string ChangeSheetNameString(string addressString, string newSheetName, string oldSheetName)
+		internal static string ChangeSheetNameString(string addressString, string newSheetName, string oldSheetName)
 		{
-			// Plain text replacement: for example, renaming "Sheet1" to "Data" turns "Sheet1!$A$1"
-			// into "Data!$A$1", but also matches inside a longer name ending in "Sheet1", and
-			// quoted names only match if the quotes are part of the arguments.
-			return addressString.Replace(oldSheetName + "!", newSheetName + "!");
+			// Whole-name replacement of the names as formulas write them (quoted where needed): for
+			// example, renaming "Sheet1" to "Data" turns "Sheet1!$A$1" and "'Sheet1'!$A$1" into
+			// "Data!$A$1", without matching inside a longer name ending in "Sheet1".
+			return Regex.Replace(addressString, "(?<![\\w.'\\]])('?)" + Regex.Escape(oldSheetName) + "\\1!", m => newSheetName + "!");
 		}
 
 		#endregion

@@ -38,7 +38,7 @@ namespace JalvoRia.Xlsx
                 {
                     if (definedName.nodeValue != null && definedName.nodeValue.Contains(oldRef + "!"))
                     {
-                        definedName.nodeValue = definedName.nodeValue.Replace(oldRef + "!", newRef + "!");
+                        definedName.nodeValue = XlsxChartValue.ChangeSheetNameString(definedName.nodeValue, newRef, oldRef);
                         definedName.LoadCtrlString();
                         definedName.SetModify();
                     }
@@ -59,7 +59,7 @@ namespace JalvoRia.Xlsx
                     {
                         if (c.f != null && c.f.nodeValue != null && c.f.nodeValue.Contains(oldRef + "!"))
                         {
-                            c.f.nodeValue = c.f.nodeValue.Replace(oldRef + "!", newRef + "!");
+                            c.f.nodeValue = XlsxChartValue.ChangeSheetNameString(c.f.nodeValue, newRef, oldRef);
                             c.f.LoadCtrlString();
                             c.f.SetModify();
                         }
