@@ -894,15 +894,15 @@ namespace JalvoRia.Xlsx
             {
                 int.TryParse(xfrm.rot.value, out drawValue.xfrm_rot);
             }
-            // int.Parse throws on values it cannot read, such as "true" or "false", unlike the
-            // TryParse calls around it.
+            // Flip flags accept both the word "true" and a non-zero number.
+            int flipValue;
             if(XlsxBaseAttr.IsValid(xfrm.flipH))
             {
-                drawValue.isFlipH = (int.Parse(xfrm.flipH.value) != 0);
+                drawValue.isFlipH = (xfrm.flipH.value == "true") || (int.TryParse(xfrm.flipH.value, out flipValue) && (flipValue != 0));
             }
             if(XlsxBaseAttr.IsValid(xfrm.flipV))
             {
-                drawValue.isFlipV = (int.Parse(xfrm.flipV.value) != 0);
+                drawValue.isFlipV = (xfrm.flipV.value == "true") || (int.TryParse(xfrm.flipV.value, out flipValue) && (flipValue != 0));
             }
             if(xfrm.off != null)
             {
