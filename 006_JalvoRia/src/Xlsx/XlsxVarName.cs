@@ -70,6 +70,10 @@ namespace JalvoRia.Xlsx {
 				return no;
 			}
 
+			if (!isCreate) {
+				return -1;
+			}
+
 			return this.SortedAddChild(varNameDef, searchTable);
 		}
 
