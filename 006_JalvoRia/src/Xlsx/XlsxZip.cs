@@ -243,7 +243,8 @@ namespace JalvoRia.Xlsx {
 
 					if (!ZipAppendFromFile(zi, (int)this.xmlsEntry[i].fileInfo.compression_method,
 						this.xmlsEntry[i].fullName, this.xmlsEntry[i].xlsxXml.temporaryFile.GetFileName()) ) {
-
+						zi.zipClose(null);
+						return false;
 					}
 				} else {
 
@@ -259,8 +260,11 @@ namespace JalvoRia.Xlsx {
 						this.xmlsEntry[i].fileDataSize = (uint)this.xmlsEntry[i].fileData.Length;
 					}
 
-					ZipAppendFromMemory(zi, (int)this.xmlsEntry[i].fileInfo.compression_method,
-						this.xmlsEntry[i].fullName, this.xmlsEntry[i].fileData, this.xmlsEntry[i].fileDataSize);
+					if (!ZipAppendFromMemory(zi, (int)this.xmlsEntry[i].fileInfo.compression_method,
+						this.xmlsEntry[i].fullName, this.xmlsEntry[i].fileData, this.xmlsEntry[i].fileDataSize)) {
+						zi.zipClose(null);
+						return false;
+					}
 				}
 			}
 
