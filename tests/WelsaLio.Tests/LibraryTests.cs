@@ -231,7 +231,7 @@ namespace WelsaLio.Tests
             string chart = "<c:chartSpace xmlns:c=\"" + C + "\" xmlns:a=\"" + A + "\"><c:roundedCorners val=\"0\"/><c:chart><c:title><c:tx><c:rich><a:bodyPr/><a:p><a:r><a:t>月別売上</a:t></a:r></a:p></c:rich></c:tx><c:overlay val=\"0\"/></c:title>" +
                 "<c:plotArea><c:barChart><c:barDir val=\"col\"/><c:grouping val=\"clustered\"/><c:ser><c:idx val=\"0\"/><c:order val=\"0\"/><c:tx><c:strRef><c:f>Sheet1!$B$1</c:f><c:strCache><c:ptCount val=\"1\"/><c:pt idx=\"0\"><c:v>売上</c:v></c:pt></c:strCache></c:strRef></c:tx>" +
                 "<c:val><c:numRef><c:f>Sheet1!$B$2:$B$4</c:f><c:numCache><c:ptCount val=\"3\"/><c:pt idx=\"0\"><c:v>120</c:v></c:pt><c:pt idx=\"1\"><c:v>150</c:v></c:pt><c:pt idx=\"2\"><c:v>90</c:v></c:pt></c:numCache></c:numRef></c:val></c:ser>" +
-                "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart><c:catAx><c:axId val=\"1\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"b\"/><c:crossAx val=\"2\"/></c:catAx>" +
+                "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart><c:catAx><c:axId val=\"1\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"b\"/><c:title><c:tx><c:strRef><c:f>Sheet1!$A$1</c:f></c:strRef></c:tx></c:title><c:crossAx val=\"2\"/></c:catAx>" +
                 "<c:valAx><c:axId val=\"2\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"l\"/><c:crossAx val=\"1\"/></c:valAx></c:plotArea></c:chart></c:chartSpace>";
             string template = Template(sheet, ("xl/worksheets/_rels/sheet1.xml.rels", Rels("drawing", "../drawings/drawing1.xml")), ("xl/drawings/drawing1.xml", drawing),
                 ("xl/drawings/_rels/drawing1.xml.rels", Rels("chart", "../charts/chart1.xml")), ("xl/charts/chart1.xml", chart));
@@ -247,6 +247,7 @@ namespace WelsaLio.Tests
                     Assert.Equal("月別売上", data.chartTitle.text);
                     var series = Assert.Single(data.plotArea.series);
                     Assert.Equal("売上", series.text);
+                    Assert.Equal("軸ラベル", data.plotArea.axisX.axisLabel.text);   // a title taken from a cell has no rich text
                     Assert.Equal(new[] { 120.0, 150.0, 90.0 }, series.dataPointValues.Select(v => v.yValue));
                     var p = data.chartPosition;
                     Assert.Equal(new[] { 1, 10, 2, 0, 5, 0, 12, 0 }, new[] { p.sx, p.sxh, p.sy, p.syv, p.ex, p.exh, p.ey, p.eyv });
@@ -423,6 +424,7 @@ namespace WelsaLio.Tests
                     Assert.True(creator.VarCheck("**title"));
                     creator.Cell("**title").Str = "copied";
                     Assert.Equal(ErrorNo.NO_ERROR, creator.ErrorNo);
+                    Assert.Equal("copied", creator.Cell("**title").Str);
                     creator.CloseBook(true);
                 }
                 using (var creator = new Creator())
@@ -434,6 +436,28 @@ namespace WelsaLio.Tests
                 }
             }
             finally { File.Delete(template); File.Delete(output); }
+        }
+
+        /// <summary>SetJsonValue converts full-width digits, sign and point for numeric cells, and an empty array writes nothing.</summary>
+        [Fact]
+        public void JsonValuesTakeFullWidthNumbersAndAnEmptyArray()
+        {
+            string path = TempXlsx();
+            try
+            {
+                using (var creator = new Creator())
+                {
+                    creator.CreateBook(path, 1, xlsxVersion.ver2016);
+                    creator.Pos(0, 0).Long = 1;
+                    creator.Pos(1, 0).Double = 0.5;
+                    creator.SetJsonValue("[]", false);
+                    creator.SetJsonValue("[[\"１２\",\"－１．５\"]]", false);
+                    Assert.Equal(12, creator.Pos(0, 0).Long);
+                    Assert.Equal(-1.5, creator.Pos(1, 0).Double);
+                    creator.CloseBook(false);
+                }
+            }
+            finally { File.Delete(path); }
         }
 
         /// <summary>A value for a range on a template whose sheet has no sheetFormatPr (it is optional) fills every cell of the range
