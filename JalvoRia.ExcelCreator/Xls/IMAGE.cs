@@ -1,311 +1,136 @@
-using JalvoRia.ExcelCreator;
 using System;
 using System.IO;
-using System.Text;
 
 namespace JalvoRia.Xls
 {
-    /// <summary>
-    /// 図形データの位置を指す構造体です。
-    /// サイズは18バイトです。
-    /// </summary>
-    public class IMAGEPOSITION
-    {
-        /// <summary>
-        /// 左上列
-        /// </summary>
-        public ushort sx_cellno;
-        /// <summary>
-        /// 左上位置
-        /// </summary>
-        public ushort sx_ofs_per1024;
-        /// <summary>
-        /// 左上行
-        /// </summary>
-        public ushort sy_cellno;
-        /// <summary>
-        /// 左上位置
-        /// </summary>
-        public ushort sy_ofs_per256;
-        /// <summary>
-        /// 右下列
-        /// </summary>
-        public ushort ex_cellno;
-        /// <summary>
-        /// 右下位置
-        /// </summary>
-        public ushort ex_ofs_per1024 = 1023;
-        /// <summary>
-        /// 右下行
-        /// </summary>
-        public ushort ey_cellno;
-        /// <summary>
-        /// 右下位置
-        /// </summary>
-        public ushort ey_ofs_per256 = 255;
-        public ushort wRsv1;
+	/// <summary>
+	/// Picture entry followed by its embedded picture record; the picture bytes come after the
+	/// entry, the picture header and the id.
+	/// </summary>
+	internal class IMAGE : XlsBase
+	{
+		internal FBSE fbse = new FBSE();
+		internal MSOFBH blipHdr = new MSOFBH();
+		internal ImageFileID blipID = new ImageFileID();
 
-        internal const byte RECORD_SIZE = 18;
+		internal byte[] img;
+		internal EMF_HEADER emfHeader;
 
-        /// <summary>
-        /// Defaults put the bottom-right corner at the far edge of its cell: 1023 of 1024
-        /// horizontally and 255 of 256 vertically.
-        /// </summary>
-        public IMAGEPOSITION()
-        {
-        }
-        public IMAGEPOSITION(byte[] bytes)
-        {
-            SetBytes(bytes);
-        }
-        public IMAGEPOSITION(byte[] bytes, int index)
-        {
-            SetBytes(bytes, index);
-        }
-        internal byte[] GetBytes()
-        {
-            // Layout is the reserved word first, then four cell/offset pairs: 9 × 2 = 18 bytes,
-            // matching RECORD_SIZE.
-            using (var byteStream = new MemoryStream(new byte[18], 0, 18, true, true))
-            {
-                try
-                {
-                    byteStream.Write(BitConverter.GetBytes(wRsv1), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(sx_cellno), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(sx_ofs_per1024), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(sy_cellno), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(sy_ofs_per256), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(ex_cellno), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(ex_ofs_per1024), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(ey_cellno), 0, 2);
-                    byteStream.Write(BitConverter.GetBytes(ey_ofs_per256), 0, 2);
+		public IMAGE() { }
 
-                    return byteStream.GetBuffer();
-                }
-                catch { return null; }
-            }
-        }
-        internal bool SetBytes(byte[] bytes)
-        {
-            return SetBytes(bytes, 0);
-        }
-        internal bool SetBytes(byte[] bytes, int index)
-        {
-            // Null input is rejected up front; other short input throws during the reads and
-            // returns false with the earlier fields already set.
-            if (bytes == null)
-                return false;
+		public IMAGE(byte[] bytes)
+		{
+			this.SetBytes(bytes);
+		}
 
-            try
-            {
-                wRsv1 = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.sx_cellno = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.sx_ofs_per1024 = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.sy_cellno = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.sy_ofs_per256 = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.ex_cellno = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.ex_ofs_per1024 = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.ey_cellno = XlsBitConverter.ToUInt16(bytes, index);
-                index += 2;
-                this.ey_ofs_per256 = XlsBitConverter.ToUInt16(bytes, index);
+		public IMAGE(byte[] bytes, int index)
+		{
+			this.SetBytes(bytes, index);
+		}
 
-                return true;
-            }
-            catch { return false; }
-        }
+		internal override byte[] GetBytes()
+		{
+			int size = 0;
 
+			// For btWin32 2 the size covers a 36-byte header plus the bits less two bytes;
+			// otherwise it is the three fixed parts plus the raw bytes.
+			if (fbse.btWin32 == 2)
+				size = FBSE.RECORD_SIZE + MSOFBH.RECORD_SIZE + ImageFileID.RECORD_SIZE + 36 + (emfHeader.pvBits.Length - 2);
+			else
+				size = FBSE.RECORD_SIZE + MSOFBH.RECORD_SIZE + ImageFileID.RECORD_SIZE + (img.Length - 0);
 
-        /// <summary>
-        /// Copies every field, including the reserved word, into an existing instance rather than
-        /// allocating one.
-        /// </summary>
-        internal void CopyTo(ref IMAGEPOSITION destination)
-        {
-            destination.wRsv1 = wRsv1;
-            destination.sx_cellno = this.sx_cellno;
-            destination.sx_ofs_per1024 = this.sx_ofs_per1024;
-            destination.sy_cellno = this.sy_cellno;
-            destination.sy_ofs_per256 = this.sy_ofs_per256;
-            destination.ex_cellno = this.ex_cellno;
-            destination.ex_ofs_per1024 = this.ex_ofs_per1024;
-            destination.ey_cellno = this.ey_cellno;
-            destination.ey_ofs_per256 = this.ey_ofs_per256;
-        }
-    }
-    /// <summary>
-    /// 図形データの形状等の情報を指す構造体です。
-    /// </summary>
-    public class IMAGEPROPERTIES
-    {
-        /// <summary>
-        /// 共通属性-左上行列座標
-        /// </summary>
-        public IMAGEPOSITION pos = new IMAGEPOSITION();
-        public bool isOle;
-        /// <summary>
-        /// 不定形/線属性-上下左右余白
-        /// </summary>
-        public System.Drawing.Rectangle margin = new System.Drawing.Rectangle(5, 0, 5, 0);
-        /// <summary>
-        /// フォント属性-回転角度
-        /// </summary>
-        public ushort angle = 65535;
-        /// <summary>
-        /// テキストボックスに表示される文字列
-        /// </summary>
-        public string textBoxStr = "";
-        public uint yellowPoint = 0xffffffff;
-        public uint yellowPoint2 = 0xffffffff;
-        public int wmfMode;
-        public uint grfPersistent;
-        /// <summary>
-        /// AREAFILL/LINE属性
-        /// </summary>
-        public ushort fillEffect = 65535;
-        /// <summary>
-        /// AREAFILL/LINE属性
-        /// </summary>
-        public uint backColor = 134217793;
-        /// <summary>
-        /// AREAFILL/LINE属性
-        /// </summary>
-        public ushort patternNo = 65535;
-        /// <summary>
-        /// AREAFILL属性
-        /// </summary>
-        public ushort gradation = 65535;
-        /// <summary>
-        /// AREAFILL属性
-        /// </summary>
-        public uint variation = 0xffffffff;
-        /// <summary>
-        /// AREAFILL属性
-        /// </summary>
-        public ushort fixedType = 65535;
-        /// <summary>
-        /// AREAFILL属性
-        /// </summary>
-        public uint colorType = 0xffffffff;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public uint lineForeColor = 134217792;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public uint lineBackColor = 134217793;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public ushort linePattern = 65535;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public ushort lineStyle;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public ushort arrowStyleS;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public ushort arrowStyleE;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public ushort arrowSizeS;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public ushort arrowSizeE;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public uint lineWidth = 9525;
-        /// <summary>
-        /// LINE属性
-        /// </summary>
-        public ushort lineDash;
-        public uint foreColor;
-        public bool halfTrans;
-        public bool isNoFill;
-        /// <summary>
-        /// フォント属性
-        /// </summary>
-        public ushort textFontNo;
-        /// <summary>
-        /// フォント属性
-        /// </summary>
-        public ushort textGrbit;
-        /// <summary>
-        /// フォント属性
-        /// </summary>
-        public ushort text_rot;
-        /// <summary>
-        /// 画像ファイル名
-        /// </summary>
-        public string bitmapFile = "";
-        /// <summary>
-        /// 不定形属性-画像の境界を示す四角形
-        /// </summary>
-        public System.Drawing.Rectangle wmfBounds = new System.Drawing.Rectangle(0, 0, 32, 32);
-        /// <summary>
-        /// 不定形属性-画像のサイズ
-        /// </summary>
-        public System.Drawing.Point wmfSize = new System.Drawing.Point(295359, 295310);
-    }
-    /// <summary>
-    /// オーバーレイファイル情報
-    /// </summary>
-    internal class OverlayInfo
-    {
-        internal string fileName;
-        internal string templateFileName;
-        internal bool isOverWrite;
-        internal const ushort RECORD_SIZE = 1025;
-        internal const ushort MAX_PATH = 512;
-        /// <summary>
-        /// Each path goes into a fixed 512-byte zero-padded UTF-16 slot (up to 256 chars), then one
-        /// flag byte: 512 + 512 + 1 = 1025 bytes. A longer name makes Array.Copy throw, so null is
-        /// returned.
-        /// </summary>
-        internal byte[] GetBytes()
-        {
-            using (var m = new MemoryStream(RECORD_SIZE))
-            {
-                try
-                {
-                    byte[] bytes = new byte[MAX_PATH];
-                    byte[] b = null;
-                    if (fileName != null)
-                    {
-                        b = Encoding.Unicode.GetBytes(fileName);
-                        Array.Copy(b, bytes, b.Length);
-                        b = null;
-                    }
-                    m.Write(bytes, 0, bytes.Length);
-                    bytes = null;
-                    bytes = new byte[MAX_PATH];
-                    if (templateFileName != null)
-                    {
-                        b = Encoding.Unicode.GetBytes(templateFileName);
-                        Array.Copy(b, bytes, b.Length);
-                        b = null;
-                    }
-                    m.Write(bytes, 0, bytes.Length);
-                    // BitConverter gives one byte for a bool, 1 for true and 0 for false.
-                    m.Write(BitConverter.GetBytes(isOverWrite), 0, 1);
-                    return m.ToArray();
-                }
-                catch { return null; }
-            }
-        }
-    }
+			using (MemoryStream stm = new MemoryStream(size))
+			{
+				try
+				{
+					var bin = fbse.GetBytes();
+					stm.Write(bin, 0, FBSE.RECORD_SIZE);
+
+					bin = blipHdr.GetHeaderBytes();
+					stm.Write(bin, 0, MSOFBH.RECORD_SIZE);
+
+					bin = blipID.GetBytes();
+					stm.Write(bin, 0, ImageFileID.RECORD_SIZE);
+
+					if (fbse.btWin32 == 2)
+					{
+						// Steps back over the tag byte so the header overwrites it, matching the
+						// index-- in SetBytes.
+						stm.Seek(-1, SeekOrigin.Current);
+						bin = emfHeader.GetBytes();
+						stm.Write(bin, 0, bin.Length);
+					}
+					else
+					{
+						stm.Write(img, 0, img.Length);
+					}
+
+					return stm.ToArray();
+				}
+				catch
+				{
+					return null;
+				}
+			}
+		}
+
+		internal void Update()
+		{
+			if (this.data == null)
+				return;
+
+			int index = this.index;
+
+			fbse.Update();
+			blipHdr.Update();
+			blipID.Update();
+
+			// Only raw picture bytes are copied back; for btWin32 2 the header is left as it is.
+			if (fbse.btWin32 != 2)
+			{
+				Array.Copy(this.img, 0, this.data, FBSE.RECORD_SIZE + MSOFBH.RECORD_SIZE + ImageFileID.RECORD_SIZE + index, img.Length);
+			}
+		}
+
+		internal override bool SetBytes(byte[] bytes) { return this.SetBytes(bytes, 0); }
+
+		internal override bool SetBytes(byte[] bytes, int index)
+		{
+			base.SetBytes(bytes, index);
+
+			try
+			{
+				fbse.SetBytes(bytes, index);
+				index += FBSE.RECORD_SIZE;
+
+				blipHdr.SetBytes(bytes, index);
+				index += MSOFBH.RECORD_SIZE;
+
+				blipID.SetBytes(bytes, index);
+				index += ImageFileID.RECORD_SIZE;
+
+				// With btWin32 2, emfHeader must be set beforehand, else reading fails with false.
+				if (fbse.btWin32 == 2)
+				{
+					index--;  // ImageFileID.XTagは利用しないようですが、EMFヘッダ情報を取得できない不具合の対処
+					if (emfHeader == null)
+						return false;
+					emfHeader.SetBytes(bytes, index);
+				}
+				else
+				{
+					// Everything to the end of the array is taken as picture bytes, so the array
+					// must end where this entry ends.
+					this.img = new byte[bytes.Length - index];
+					Array.Copy(bytes, index, this.img, 0, bytes.Length - index);
+				}
+
+				return true;
+			}
+			catch
+			{
+				return false;
+			}
+		}
+	}
 }

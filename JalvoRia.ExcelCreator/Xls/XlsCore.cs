@@ -1,8 +1,8 @@
-// The xls engine is split over XlsCore.cs (cells and values), XlsCore.2.cs (books, sheets, rows
-// and columns, page settings), XlsCore.3.cs (formulas, names and print areas, variables, table
-// rows, paper size, data source, and the validation, conditional format, hyperlink and chart
-// getters) and XlsCore.4.cs (the reader calls of PDF output). Formulas are compiled to BIFF8 tokens
-// by XlsFormula.2.cs.
+// The xls engine is split over XlsCore.cs (cells and values), XlsCore.BooksAndSheets.cs (books,
+// sheets, rows and columns, page settings), XlsCore.FormulasNamesAndData.cs (formulas, names and
+// print areas, variables, table rows, paper size, data source, and the validation, conditional
+// format, hyperlink and chart getters) and XlsCore.BookReader.cs (the reader calls of PDF output).
+// Formulas are compiled to BIFF8 tokens by XlsFormula.Compiler.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
