@@ -62,7 +62,7 @@ namespace WelsaLio.Tests
             return new MemoryStream(Encoding.UTF8.GetBytes(xml));
         }
 
-        /// <summary>Issue 6: no licence or one not signed by the embedded key is an error code, and CloseBook then adds the trial sheet (active) and the trial footers.</summary>
+        /// <summary>No licence or one not signed by the embedded key is an error code, and CloseBook then adds the trial sheet (active) and the trial footers.</summary>
         [Theory]
         [InlineData(false, ErrorNo.ER_NO_FOLDER)]   // no licence shipped: the program passes a null stream
         [InlineData(true, ErrorNo.ER_FILE_ACCESS)]  // loads, but its signature is not the embedded key's

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WelsaLio.Tests
 {
-    /// <summary>Issue 5 and the engine's rules, with XlsxCore driven directly.</summary>
+    /// <summary>The xlsx engine's rules, with XlsxCore driven directly.</summary>
     public class XlsxCoreTests
     {
         internal static XlsxCore NewCore()

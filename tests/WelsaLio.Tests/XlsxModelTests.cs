@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WelsaLio.Tests
 {
-    /// <summary>Issue 4: parts read into the CT_* classes and written back through XlsxXml keep their XML.</summary>
+    /// <summary>Parts read into the CT_* classes and written back through XlsxXml keep their XML.</summary>
     public class XlsxModelTests
     {
         const string Main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
