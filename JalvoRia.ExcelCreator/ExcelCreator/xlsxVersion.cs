@@ -1,7 +1,7 @@
 namespace JalvoRia.ExcelCreator {
 
 	/// <summary>
-	/// 新規作成する xlsx ブックのバージョン（値は年。XlsxZip.CreateXmlx に数値で渡す）
+	/// 新規作成する xlsx ブックのバージョン（値は年。XlsxZip.CreateXlsx に数値で渡す）
 	/// </summary>
 	public enum xlsxVersion {
 		/// <summary>Excel 2007</summary>

@@ -47,7 +47,7 @@ namespace JalvoRia.Xlsx {
 
 
 		// *.xlsxファイルを展開して読み込む
-		internal bool LoadXmlx(string fileName, string password) {
+		internal bool LoadXlsx(string fileName, string password) {
 
 			// 編集できるように作成する
 			this.xmlsEntry.Clear();
@@ -227,7 +227,7 @@ namespace JalvoRia.Xlsx {
 			return true;
 		}
 
-		internal bool SaveXmlx(string fileName) {
+		internal bool SaveXlsx(string fileName) {
 
 			var zi = new Zip();
 
@@ -452,12 +452,12 @@ namespace JalvoRia.Xlsx {
 			return output;
 		}
 
-		internal bool CreateXmlx() {
-			return this.CreateXmlx(2007);
+		internal bool CreateXlsx() {
+			return this.CreateXlsx(2007);
 		}
 
 		// 新規作成用な*.xlsxファイルを作成する
-		internal bool CreateXmlx(int version) {
+		internal bool CreateXlsx(int version) {
 			AppendXmlsEntry("[Content_Types].xml",
 				null, XlsxInitial.Content_Types);
 

@@ -947,7 +947,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
             try
             {
                 // xmlの取り込み
-                if (bookInfo.xlsxZip.CreateXmlx((int)fileVersion) == false)
+                if (bookInfo.xlsxZip.CreateXlsx((int)fileVersion) == false)
                 {
                     // Every failure path releases the lock before the half-built book data is
                     // released.
@@ -1041,7 +1041,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
             try
             {
-                if (bookInfo.xlsxZip.LoadXmlx(fileName, null) == false)
+                if (bookInfo.xlsxZip.LoadXlsx(fileName, null) == false)
                 {
                     MutexReset();
                     SetError(ErrorNo.SystemError);

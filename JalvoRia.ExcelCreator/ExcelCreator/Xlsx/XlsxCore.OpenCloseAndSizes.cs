@@ -68,14 +68,14 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 bookInfo.xlsxBookData.SetKeyword(keyword);
             }
 
-            // These settings must be copied before LoadXmlx, because the zip reads them during
+            // These settings must be copied before LoadXlsx, because the zip reads them during
             // loading.
             bookInfo.xlsxZip.streamMode = streamMode;
             bookInfo.xlsxZip.temporaryPath = temporaryPath;
 
             try
             {
-                if (!bookInfo.xlsxZip.LoadXmlx(tempName, password))
+                if (!bookInfo.xlsxZip.LoadXlsx(tempName, password))
                 {
                     MutexReset();
                     SetError(ErrorNo.ReadFile_001);
@@ -160,7 +160,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                     {
                         errorNo = ErrorNo.WriteFile_005;
                     }
-                    else if (!bookInfo.xlsxZip.SaveXmlx(bookInfo.fileName))
+                    else if (!bookInfo.xlsxZip.SaveXlsx(bookInfo.fileName))
                     {
                         errorNo = ErrorNo.WriteFile_005;
                     }
@@ -178,7 +178,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 }
 
                 // When an output stream is attached, the saved file is read back from disk and
-                // copied to it. This step depends on SaveXmlx having written bookInfo.fileName.
+                // copied to it. This step depends on SaveXlsx having written bookInfo.fileName.
                 if (bookInfo.outStream != null)
                 {
                     try
