@@ -17,7 +17,7 @@ namespace WelsaLio.Tests
         static readonly XNamespace S = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
         const string TrialText = "JalvoRia Co., Ltd. の ExcelCreator 12 体験版で作成されています。";
 
-        static string TempXlsx() => Path.Combine(Path.GetTempPath(), "hI-lib-" + Guid.NewGuid().ToString("N") + ".xlsx");
+        static string TempXlsx() => Path.Combine(Path.GetTempPath(), "welsalio-lib-" + Guid.NewGuid().ToString("N") + ".xlsx");
 
         const string R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
 

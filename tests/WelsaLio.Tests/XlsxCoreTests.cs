@@ -16,7 +16,7 @@ namespace WelsaLio.Tests
             return new XlsxCore((int)key.GetValue(null));
         }
 
-        static string TempXlsx() => Path.Combine(Path.GetTempPath(), "hI-core-" + Guid.NewGuid().ToString("N") + ".xlsx");
+        static string TempXlsx() => Path.Combine(Path.GetTempPath(), "welsalio-core-" + Guid.NewGuid().ToString("N") + ".xlsx");
 
         [Fact]
         public void NewBookOfThreeSheetsIsReadBack()

@@ -65,7 +65,7 @@ namespace WelsaLio.Tests
         [Fact]
         public void TemplateSheetKeepsUnknownContentThroughOpenAndClose()
         {
-            string template = Path.Combine(Path.GetTempPath(), "hI-tpl-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            string template = Path.Combine(Path.GetTempPath(), "welsalio-tpl-" + Guid.NewGuid().ToString("N") + ".xlsx");
             string output = template.Replace("tpl", "out");
             try
             {
@@ -98,7 +98,7 @@ namespace WelsaLio.Tests
                     for (int k = 0; k < 8; k++) zip[data + size / 2 + k] ^= 0x5A;
                     break;
                 }
-            string template = Path.Combine(Path.GetTempPath(), "hI-bad-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            string template = Path.Combine(Path.GetTempPath(), "welsalio-bad-" + Guid.NewGuid().ToString("N") + ".xlsx");
             try
             {
                 File.WriteAllBytes(template, zip);
