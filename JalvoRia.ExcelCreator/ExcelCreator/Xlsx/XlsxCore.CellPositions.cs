@@ -866,6 +866,41 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		}
 
 		/// <summary>
+		/// Moves rectCell, parsed from a template variable, by the offsets of the variable's first
+		/// occurrence on the current sheet; a variable inside a text box leaves it unchanged.
+		/// Variable names cannot be resolved in DataSet stream mode (NotPorscenium), and a name
+		/// with no occurrence on the sheet gives NotFoundVarName; both return false.
+		/// </summary>
+		private bool OffsetByVarName(string varName, ref Rectangle rectCell)
+		{
+			if (this.streamMode == StreamMode.DataSet)
+			{
+				this.SetError(ErrorNo.NotPorscenium);
+				return false;
+			}
+			int varNameIndexStart = -1;
+			int varNameIndexEnd = -1;
+			bool result = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(varName, ref varNameIndexStart, ref varNameIndexEnd);
+			if (result)
+			{
+				var varNameData = xlsxBookInfo.xlsxSheetData.GetVarNameDef(varNameIndexStart);
+				if (varNameData.txtBoxId == 0 && varNameData.txBody == null)
+				{
+					rectCell.X += varNameData.sx;
+					rectCell.Y += varNameData.sy;
+				}
+			}
+			// varNameIndexEnd is used as a count of occurrences, and the Str setter loops over it,
+			// so zero means the name is defined nowhere on the sheet.
+			if (!result || varNameIndexEnd == 0)
+			{
+				this.SetError(ErrorNo.NotFoundVarName);
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// A missing start falls back to the current position, and a missing end becomes the start,
 		/// so the result is always a closed range.
 		/// </summary>

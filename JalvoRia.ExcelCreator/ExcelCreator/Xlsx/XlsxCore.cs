@@ -1023,35 +1023,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 //---エラーチェック
                 if (!string.IsNullOrEmpty(varName))
                 {
-                    // Variable names cannot be resolved in DataSet stream mode, so the call fails
-                    // before any lookup.
-                    if (this.streamMode == StreamMode.DataSet)
+                    if (!this.OffsetByVarName(varName, ref rectCell))
                     {
-                        this.SetError(ErrorNo.NotPorscenium);
-                        return (double)0;
-                    }
-                    int varNameIndexStart = -1;
-                    int varNameIndexEnd = -1;
-                    bool result = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(varName, ref varNameIndexStart, ref varNameIndexEnd);
-                    if (result)
-                    {
-                        var varNameData = xlsxBookInfo.xlsxSheetData.GetVarNameDef(varNameIndexStart);
-                        // A variable bound to a cell shifts the parsed position by its own column
-                        // and row offsets. A variable inside a text box leaves the position
-                        // unchanged.
-                        if (varNameData.txtBoxId == 0 && varNameData.txBody == null)
-                        {
-                            rectCell.X += varNameData.sx;
-                            rectCell.Y += varNameData.sy;
-                        }
-                    }
-                    // varNameIndexEnd is used as a count of occurrences, and the Str setter loops
-                    // over it, so zero means the name is defined nowhere on the sheet. The getters
-                    // use only the first occurrence, at varNameIndexStart.
-                    if (!result || varNameIndexEnd == 0)
-                    {
-                        //---エラーチェック
-                        this.SetError(ErrorNo.NotFoundVarName);
                         return (double)0;
                     }
                 }
@@ -1146,27 +1119,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
                     Rectangle rectCell = this.CellToPosition(xlsxBookInfo.xlsxBookData, s, ref nextCell, ref varName);
                     if (!string.IsNullOrEmpty(varName))
                     {
-                        if (this.streamMode == StreamMode.DataSet)
+                        if (!this.OffsetByVarName(varName, ref rectCell))
                         {
-                            this.SetError(ErrorNo.NotPorscenium);
-                            return;
-                        }
-                        int varNameIndexStart = -1;
-                        int varNameIndexEnd = -1;
-                        bool result = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(varName, ref varNameIndexStart, ref varNameIndexEnd);
-                        if(result)
-                        {
-                            var varNameData = xlsxBookInfo.xlsxSheetData.GetVarNameDef(varNameIndexStart);
-                            if (varNameData.txtBoxId == 0 && varNameData.txBody == null)
-                            {
-                                rectCell.X += varNameData.sx;
-                                rectCell.Y += varNameData.sy;
-                            }
-                        }
-                        if (!result || varNameIndexEnd == 0)
-                        {
-                            //---エラーチェック
-                            this.SetError(ErrorNo.NotFoundVarName);
                             return;
                         }
                         // Cleared so a name found in this area does not send the next area down
@@ -1246,27 +1200,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 //---エラーチェック
                 if (!string.IsNullOrEmpty(varName))
                 {
-                    if (this.streamMode == StreamMode.DataSet)
+                    if (!this.OffsetByVarName(varName, ref rectCell))
                     {
-                        this.SetError(ErrorNo.NotPorscenium);
-                        return (double)0;
-                    }
-                    int varNameIndexStart = -1;
-                    int varNameIndexEnd = -1;
-                    bool result = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(varName, ref varNameIndexStart, ref varNameIndexEnd);
-                    if (result)
-                    {
-                        var varNameData = xlsxBookInfo.xlsxSheetData.GetVarNameDef(varNameIndexStart);
-                        if (varNameData.txtBoxId == 0 && varNameData.txBody == null)
-                        {
-                            rectCell.X += varNameData.sx;
-                            rectCell.Y += varNameData.sy;
-                        }
-                    }
-                    if (!result || varNameIndexEnd == 0)
-                    {
-                        //---エラーチェック
-                        this.SetError(ErrorNo.NotFoundVarName);
                         return (double)0;
                     }
                 }
@@ -1332,27 +1267,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
                     Rectangle rectCell = this.CellToPosition(xlsxBookInfo.xlsxBookData, s, ref nextCell, ref varName);
                     if (!string.IsNullOrEmpty(varName))
                     {
-                        if (this.streamMode == StreamMode.DataSet)
+                        if (!this.OffsetByVarName(varName, ref rectCell))
                         {
-                            this.SetError(ErrorNo.NotPorscenium);
-                            return;
-                        }
-                        int varNameIndexStart = -1;
-                        int varNameIndexEnd = -1;
-                        bool result = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(varName, ref varNameIndexStart, ref varNameIndexEnd);
-                        if (result)
-                        {
-                            var varNameData = xlsxBookInfo.xlsxSheetData.GetVarNameDef(varNameIndexStart);
-                            if (varNameData.txtBoxId == 0 && varNameData.txBody == null)
-                            {
-                                rectCell.X += varNameData.sx;
-                                rectCell.Y += varNameData.sy;
-                            }
-                        }
-                        if (!result || varNameIndexEnd == 0)
-                        {
-                            //---エラーチェック
-                            this.SetError(ErrorNo.NotFoundVarName);
                             return;
                         }
                         // Cleared so a name found in this area does not carry over to the next
@@ -1418,27 +1334,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 Rectangle rectCell = this.CellToPosition(xlsxBookInfo.xlsxBookData, s, ref nextCell, ref varName);
                 if (!string.IsNullOrEmpty(varName))
                 {
-                    if (this.streamMode == StreamMode.DataSet)
+                    if (!this.OffsetByVarName(varName, ref rectCell))
                     {
-                        this.SetError(ErrorNo.NotPorscenium);
-                        return str;
-                    }
-                    int varNameIndexStart = -1;
-                    int varNameIndexEnd = -1;
-                    bool result = xlsxBookInfo.xlsxSheetData.GetVarIndexPosition(varName, ref varNameIndexStart, ref varNameIndexEnd);
-                    if (result)
-                    {
-                        var varNameData = xlsxBookInfo.xlsxSheetData.GetVarNameDef(varNameIndexStart);
-                        if (varNameData.txtBoxId == 0 && varNameData.txBody == null)
-                        {
-                            rectCell.X += varNameData.sx;
-                            rectCell.Y += varNameData.sy;
-                        }
-                    }
-                    if (!result || varNameIndexEnd == 0)
-                    {
-                        //---エラーチェック
-                        this.SetError(ErrorNo.NotFoundVarName);
                         return str;
                     }
                 }
