@@ -155,7 +155,7 @@ namespace JalvoRia.ExcelCreator
             set => pdfUserPassword = value;
         }
 
-        PdfEncryptionType pdfEncryptionType = PdfEncryptionType.RC4_40BIT;
+        PdfEncryptionType pdfEncryptionType = PdfEncryptionType.RC4_128;
         internal PdfEncryptionType PdfEncryptionType
         {
             set => pdfEncryptionType = value;

@@ -112,17 +112,18 @@ namespace WelsaLio.Tests
             Assert.Contains(Hex("体験版"), pages[1]);
         }
 
-        /// <summary>Passwords turn on the standard security handler (RC4, 40 or 128 bit); the user password gives the key that decrypts the pages, and the permit clears its /P bits.</summary>
+        /// <summary>Passwords turn on the standard security handler (RC4, 40 or 128 bit; 128 when no type is chosen); the user password gives the key that decrypts the pages, and the permit clears its /P bits.</summary>
         [Theory]
         [InlineData(PdfEncryptionType.RC4_40BIT, 2, 5)]
         [InlineData(PdfEncryptionType.RC4_128, 3, 16)]
-        public void PasswordsEncryptWithThePermissionsGiven(PdfEncryptionType type, int revision, int keyLength)
+        [InlineData(null, 3, 16)]
+        public void PasswordsEncryptWithThePermissionsGiven(PdfEncryptionType? type, int revision, int keyLength)
         {
             byte[] pdf = Pdf(c =>
             {
                 c.Pdf.UserPassword = "user";
                 c.Pdf.OwnerPassword = "owner";
-                c.Pdf.EncryptionType = type;
+                if (type != null) c.Pdf.EncryptionType = type.Value;
                 c.Pdf.Permit = new PdfPermit { Print = false, Copy = false };
             }, out bool saved, out _);
             string text = Text(pdf);
