@@ -56,8 +56,8 @@ namespace JalvoRia.Xls
 
 					if (this.data != null)
 					{
-						// Any bytes of data past the first six are appended after the property.
-						stm.Write(this.data, RECORD_SIZE, this.data.Length - RECORD_SIZE);
+						// Any bytes of data past the property's first six, from its saved index, are appended after it.
+						stm.Write(this.data, this.index + RECORD_SIZE, this.data.Length - this.index - RECORD_SIZE);
 					}
 
 					return stm.ToArray();
