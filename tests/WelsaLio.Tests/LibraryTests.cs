@@ -217,7 +217,7 @@ namespace WelsaLio.Tests
             finally { File.Delete(path); }
         }
 
-        /// <summary>GetChartData on a template's chart: title, series and anchor, and the size in pixels from the columns'
+        /// <summary>GetChartData on a template's chart: title, series, a data label's value field and anchor, and the size in pixels from the columns'
         /// widths times the default font's digit width, which the library measures through GDI (here the stand-in, stubs/Win32).</summary>
         [Fact]
         public void ChartDataOfTemplateChartGivesSeriesAndPosition()
@@ -230,7 +230,8 @@ namespace WelsaLio.Tests
                 "<a:graphic><a:graphicData uri=\"" + C + "\"><c:chart xmlns:c=\"" + C + "\" r:id=\"rId1\"/></a:graphicData></a:graphic></xdr:graphicFrame><xdr:clientData/></xdr:twoCellAnchor></xdr:wsDr>";
             string chart = "<c:chartSpace xmlns:c=\"" + C + "\" xmlns:a=\"" + A + "\"><c:roundedCorners val=\"0\"/><c:chart><c:title><c:tx><c:rich><a:bodyPr/><a:p><a:r><a:t>月別売上</a:t></a:r></a:p></c:rich></c:tx><c:overlay val=\"0\"/></c:title>" +
                 "<c:plotArea><c:barChart><c:barDir val=\"col\"/><c:grouping val=\"clustered\"/><c:ser><c:idx val=\"0\"/><c:order val=\"0\"/><c:tx><c:strRef><c:f>Sheet1!$B$1</c:f><c:strCache><c:ptCount val=\"1\"/><c:pt idx=\"0\"><c:v>売上</c:v></c:pt></c:strCache></c:strRef></c:tx>" +
-                "<c:val><c:numRef><c:f>Sheet1!$B$2:$B$4</c:f><c:numCache><c:ptCount val=\"3\"/><c:pt idx=\"0\"><c:v>120</c:v></c:pt><c:pt idx=\"1\"><c:v>150</c:v></c:pt><c:pt idx=\"2\"><c:v>90</c:v></c:pt></c:numCache></c:numRef></c:val></c:ser>" +
+                "<c:dLbls><c:dLbl><c:idx val=\"0\"/><c:tx><c:rich><a:bodyPr/><a:p><a:fld id=\"{1}\" type=\"VALUE\"><a:t>[値]</a:t></a:fld></a:p></c:rich></c:tx><c:showVal val=\"1\"/></c:dLbl><c:showVal val=\"1\"/></c:dLbls>" +
+                "<c:val><c:numRef><c:f>Sheet1!$B$2:$B$4</c:f><c:numCache><c:formatCode>#,##0.0</c:formatCode><c:ptCount val=\"3\"/><c:pt idx=\"0\"><c:v>120</c:v></c:pt><c:pt idx=\"1\"><c:v>150</c:v></c:pt><c:pt idx=\"2\"><c:v>90</c:v></c:pt></c:numCache></c:numRef></c:val></c:ser>" +
                 "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart><c:catAx><c:axId val=\"1\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"b\"/><c:title><c:tx><c:strRef><c:f>Sheet1!$A$1</c:f></c:strRef></c:tx></c:title><c:crossAx val=\"2\"/></c:catAx>" +
                 "<c:valAx><c:axId val=\"2\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"l\"/><c:crossAx val=\"1\"/></c:valAx></c:plotArea></c:chart></c:chartSpace>";
             string template = Template(sheet, ("xl/worksheets/_rels/sheet1.xml.rels", Rels("drawing", "../drawings/drawing1.xml")), ("xl/drawings/drawing1.xml", drawing),
@@ -249,6 +250,7 @@ namespace WelsaLio.Tests
                     Assert.Equal("売上", series.text);
                     Assert.Equal("軸ラベル", data.plotArea.axisX.axisLabel.text);   // a title taken from a cell has no rich text
                     Assert.Equal(new[] { 120.0, 150.0, 90.0 }, series.dataPointValues.Select(v => v.yValue));
+                    Assert.Equal("120.0", series.dataPointValues[0].dataLabel.text);   // the value field in the label's number format
                     var p = data.chartPosition;
                     Assert.Equal(new[] { 1, 10, 2, 0, 5, 0, 12, 0 }, new[] { p.sx, p.sxh, p.sy, p.syv, p.ex, p.exh, p.ey, p.eyv });
                     Assert.Equal(new[] { 1, 2, 10, 0 }, new[] { data.col, data.row, data.offsetX, data.offsetY });

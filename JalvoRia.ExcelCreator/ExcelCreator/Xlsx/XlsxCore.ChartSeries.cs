@@ -327,10 +327,10 @@ namespace JalvoRia.ExcelCreator.Xlsx
                             {
                                 dataPointValue.dataLabel = new JalvoRia.Charting.Properties.DataLabel();
                             }
-                            if (dLbl.tx != null && dLbl.tx.rich != null && dLbl.tx.rich.p != null && dLbl.tx.rich.p.mainNodeList.Count > 0)
+                            if (dLbl.tx != null && dLbl.tx.rich != null && dLbl.tx.rich.p != null && dLbl.tx.rich.p.childNodeList.Count > 0)
                             {
                                 dataPointValue.dataLabel.text = "";
-                                foreach (XlsxBase xlsx in dLbl.tx.rich.p.mainNodeList)
+                                foreach (XlsxBase xlsx in dLbl.tx.rich.p.childNodeList)
                                 {
                                     if (xlsx.GetType() == typeof(CT_CHART_r))
                                     {
@@ -367,7 +367,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                                 }
                                                 else
                                                 {
-                                                    field = DateTime.FromOADate(dataPointValue.yValue).ToString(formatCode);
+                                                    int color = -1;
+                                                    bool isDateTime = false;
+                                                    field = FormatCellData(2, null, dataPointValue.yValue, formatCode, 0, true, ref color, ref isDateTime);
                                                 }
                                             }
                                             dataPointValue.dataLabel.text += field;
