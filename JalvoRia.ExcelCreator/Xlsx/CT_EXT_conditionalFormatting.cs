@@ -346,13 +346,9 @@ namespace JalvoRia.Xlsx
                 CellPosition cfArea = cfAreas[i];
 
                 #region 列の移動
-                if (offsetX != 0)
+                // An area left of basex keeps its columns; the row step below still applies.
+                if (offsetX != 0 && basex <= cfArea.ex)
                 {
-                    // This skips the row step too, so an area left of basex keeps its rows even
-                    // when offsetY is nonzero.
-                    if (basex > cfArea.ex)
-                        continue;
-
                     // cfAreaの左上からのオフセット
                     if (basex < cfArea.sx)
                     {
